@@ -211,7 +211,7 @@ namespace Minonia.Transport.UDP
 				// Re-read after Bind so a requested port of 0 is replaced by the port the system
 				// chose. The address is IPAddress.Any because Bind used it.
 				localEndPoint = (IPEndPoint)clientSocket.LocalEndPoint;
-                LogMessage(LogLevel.fine, "ClientSocket is bound to port " + localEndPoint.ToString());
+                LogMessage(LogLevel.Verbose, "ClientSocket is bound to port " + localEndPoint.ToString());
 
                 ReceiveFromAsync(new IPEndPoint(localEndPoint.Address, PeerPort));
 				// A timeout of -1 means wait forever, and executeOnlyOnce false keeps

@@ -1,0 +1,126 @@
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Text;
+using Minonia.Transport;
+using Minonia.Transport.TCP;
+using Xunit;
+
+namespace Minonia.Tests
+{
+    public class TransportTests
+    {
+        private class ServerObserver : ITcpServerObserver
+        {
+            public readonly Inbox<string> Events = new Inbox<string>();
+            public int SessionId;
+            public void ClientConnectedCallback(object sender, TcpServerClientEventArgs e) { SessionId = e.SessionId; Events.Add("connected"); }
+            public void ClientDisconnectedCallback(object sender, TcpServerClientEventArgs e) => Events.Add("disconnected");
+            public void DataSentCallback(object sender, TcpPayloadEventArgs e) { }
+            public void DataReceivedCallback(object sender, TcpPayloadEventArgs e) => Events.Add("data:" + Encoding.ASCII.GetString(e.Payload));
+        }
+
+        private class ClientObserver : ITcpTransportObserver
+        {
+            public readonly Inbox<string> Events = new Inbox<string>();
+            public void ConnectionStateChangedCallback(object sender, ConnectionStateChangedEventArgs e) => Events.Add("state:" + e.State);
+            public void DataSentCallback(object sender, TcpDataTransferEventArgs e) { }
+            public void DataReceivedCallback(object sender, TcpDataTransferEventArgs e) => Events.Add("data:" + Encoding.ASCII.GetString(e.Buffer));
+            public void NetworkStateChangedCallback(object sender, NetworkStateChangedEventArgs e) { }
+        }
+
+        internal static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        internal static NetworkInterface Loopback()
+            => NetworkInterface.GetAllNetworkInterfaces()[NetworkInterface.LoopbackInterfaceIndex];
+
+        [Fact]
+        public void TcpTransportAndServerExchangeDataAndReportDisconnectOnBothSides()
+        {
+            int port = FreePort();
+            var serverObserver = new ServerObserver();
+            using var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, port));
+            server.RegisterObserver(serverObserver);
+            server.Start();
+
+            var clientObserver = new ClientObserver();
+            using var client = new TcpTransport(IPAddress.Loopback);
+            client.RegisterObserver(clientObserver);
+            client.Connect(new IPEndPoint(IPAddress.Loopback, port));
+
+            clientObserver.Events.Next(e => e == "state:Connected");
+            serverObserver.Events.Next(e => e == "connected");
+
+            client.SendAsync(Encoding.ASCII.GetBytes("ping"));
+            serverObserver.Events.Next(e => e == "data:ping");
+            server.SendAsync(serverObserver.SessionId, Encoding.ASCII.GetBytes("pong"));
+            clientObserver.Events.Next(e => e == "data:pong");
+
+            client.Disconnect();
+            clientObserver.Events.Next(e => e == "state:Disconnected");
+            serverObserver.Events.Next(e => e == "disconnected");
+        }
+
+        [Fact]
+        public void ServerClosingASessionIsReportedToTheClientAsHostShutdown()
+        {
+            int port = FreePort();
+            var serverObserver = new ServerObserver();
+            using var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, port));
+            server.RegisterObserver(serverObserver);
+            server.Start();
+            var clientObserver = new ClientObserver();
+            using var client = new TcpTransport();
+            client.RegisterObserver(clientObserver);
+            client.Connect(new IPEndPoint(IPAddress.Loopback, port));
+            serverObserver.Events.Next(e => e == "connected");
+
+            server.DisconnectClient(serverObserver.SessionId);
+
+            clientObserver.Events.Next(e => e == "state:HostShutdown");
+            Assert.False(client.IsConnected);
+        }
+
+        [Fact]
+        public void TcpTransportProviderConnectsAndPassesDataAndStateToItsObserver()
+        {
+            int port = FreePort();
+            var serverObserver = new ServerObserver();
+            using var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, port));
+            server.RegisterObserver(serverObserver);
+            server.Start();
+
+            var observer = new ClientObserver();
+            using var provider = new TcpTransportProvider(Loopback());
+            provider.Connect(new IPEndPoint(IPAddress.Loopback, port), observer);
+            observer.Events.Next(e => e == "state:Connected");
+            Assert.True(provider.IsConnected);
+
+            provider.SendDataAsync(Encoding.ASCII.GetBytes("hello"));
+            serverObserver.Events.Next(e => e == "data:hello");
+            server.SendAsync(serverObserver.SessionId, Encoding.ASCII.GetBytes("world"));
+            observer.Events.Next(e => e == "data:world");
+
+            provider.Disconnect();
+            observer.Events.Next(e => e == "state:Disconnected");
+            Assert.False(provider.IsConnected);
+        }
+
+        [Fact]
+        public void TcpTransportProviderReportsARefusedConnectionAsNotReachable()
+        {
+            var observer = new ClientObserver();
+            using var provider = new TcpTransportProvider(Loopback());
+            provider.Connect(new IPEndPoint(IPAddress.Loopback, FreePort()), observer);
+            observer.Events.Next(e => e == "state:HostNotReachable");
+            Assert.False(provider.IsConnected);
+        }
+    }
+}
