@@ -287,8 +287,8 @@ namespace Minonia.AES70.Ocp1
             
                 switch(header.MessageType)
                 {
-                    case(OcpMessageType.OCP1_COMMAND):
-                    case(OcpMessageType.OCP1_COMMAND_RQU):
+                    case(OcpMessageType.CommandNR):
+                    case(OcpMessageType.Command):
                         #region Iterate commands
                         index = 0;
                         for(int i=0; i<header.MessageCount; i++)
@@ -315,7 +315,7 @@ namespace Minonia.AES70.Ocp1
                         }
                         #endregion
                         break;
-                    case(OcpMessageType.OCP1_NOTIFICATION):
+                    case(OcpMessageType.Notification):
                         #region Iterate notifications
                         index = 0;
                         for(int i=0; i<header.MessageCount; i++)
@@ -340,9 +340,9 @@ namespace Minonia.AES70.Ocp1
                         }
                         #endregion
                         break;
-                    case(OcpMessageType.OCP1_KEEP_ALIVE):
+                    case(OcpMessageType.Response):
                         break;
-                    case(OcpMessageType.OCP1_KEEP_ALIVE_2):
+                    case(OcpMessageType.KeepAlive):
                         #region Extract keep alive
                         index = 0;
 

@@ -277,6 +277,15 @@ namespace Minonia.AES70.Ocp1
             }
         }
 
+        /// <summary>
+        /// Removes every registered observer and notification observer.
+        /// </summary>
+        private void ClearObservers()
+        {
+            foreach (var observer in observers.ToArray()) RemoveObserver(observer);
+            foreach (var observer in notificationObservers.ToArray()) RemoveNotificationObserver(observer);
+        }
+
         #endregion
 
         // accessors
@@ -543,7 +552,7 @@ namespace Minonia.AES70.Ocp1
 
             switch (e.State)
             {
-                case ConnectionState.InProgress:
+                case ConnectionState.Connecting:
                     break;
                 case ConnectionState.Connected:
                     // A fresh queue per connection, so messages queued during an earlier session
@@ -559,7 +568,7 @@ namespace Minonia.AES70.Ocp1
                     OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(true, OcpConnectionState.Connected,
                                                         msg));
                     break;
-                case ConnectionState.TimedOut:
+                case ConnectionState.HostNotReachable:
                     // connectCalled is false after Disconnect, so transport reports caused by a
                     // deliberate disconnect are not raised as errors.
                     if (!connectCalled) return;
@@ -567,16 +576,16 @@ namespace Minonia.AES70.Ocp1
                     keepAliveTimer.Stop();
                     msg = string.Format("OCP.1 Error: OCA device at {0}:{1} is not reachable", IPAddress, Port);
                     LogWarning(msg);
-                    OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(false, OcpConnectionState.TimedOut,
+                    OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(false, OcpConnectionState.HostNotReachable,
                                                         msg));
                     break;
-                case ConnectionState.Dropped:
+                case ConnectionState.HostShutdown:
                     if (!connectCalled) return;
                     isConnected = false;
                     keepAliveTimer.Stop();
                     msg = string.Format("OCP.1 Error: OCA device at {0}:{1} shut down the connection", IPAddress, Port);
                     LogWarning(msg);
-                    OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(false, OcpConnectionState.Dropped, msg));
+                    OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(false, OcpConnectionState.HostShutdown, msg));
                     break;
             }
         }
@@ -616,13 +625,13 @@ namespace Minonia.AES70.Ocp1
                 string.Format("OCP.1 Error: OCA device at {0}:{1} is not responding, disconnecting gateway",
                               IPAddress, Port);
             LogWarning(msg);
-            OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(false, OcpConnectionState.LostConnection,
+            OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(false, OcpConnectionState.LostHeartbeat,
                                                                             msg));
         }
 
         public void SendCommandNRAsync(OcaONo targetONo, OcaMethodID methodID, Ocp1OutboundParameters parameters)
         {
-            EnqueueMessage(EncodeCommand(OcpMessageType.OcaCommandNoResponse, targetONo, methodID, parameters, null), false);
+            EnqueueMessage(EncodeCommand(OcpMessageType.CommandNR, targetONo, methodID, parameters, null), false);
         }
 
 
@@ -631,7 +640,7 @@ namespace Minonia.AES70.Ocp1
             // RunContinuationsAsynchronously keeps the awaiting caller's code from running inline
             // inside DecodeResponse when SetResult is called on the receive path.
             var taskCompletionSource = new TaskCompletionSource<Ocp1Response>(TaskCreationOptions.RunContinuationsAsynchronously);
-            EnqueueMessage(EncodeCommand(OcpMessageType.OcaCommandResponse, targetONo, methodID, parameters, taskCompletionSource), false);
+            EnqueueMessage(EncodeCommand(OcpMessageType.Command, targetONo, methodID, parameters, taskCompletionSource), false);
             return await taskCompletionSource.Task;
         }
 
@@ -677,7 +686,7 @@ namespace Minonia.AES70.Ocp1
             // header-inclusive size into the command. With no parameters (just the count byte),
             // the command size is 17, the header pdu size 26 and the whole message 27 bytes.
             body.InsertRange(0, EncodeHeader(pduSize, msgType, msgCount));
-            if (msgType == OcpMessageType.OcaCommandResponse) 
+            if (msgType == OcpMessageType.Command) 
             {
                 // The waiter is registered under its handle before the message is queued, so a
                 // response cannot arrive ahead of it. AddOrUpdate overwrites any entry still left
@@ -745,7 +754,7 @@ namespace Minonia.AES70.Ocp1
             OcaUInt16 payload = new OcaUInt16((ushort)(keepAliveTimer.Interval / 1000));
 
             var msg = new List<byte>();
-            msg.AddRange(EncodeHeader(pduSize, OcpMessageType.OcaKeepAlive, msgCount));
+            msg.AddRange(EncodeHeader(pduSize, OcpMessageType.KeepAlive, msgCount));
             msg.AddRange(payload.Encode());
 
             // Keep-alives skip the queue and do not set waitingForAnswer, so they go out even
@@ -859,7 +868,7 @@ namespace Minonia.AES70.Ocp1
         /// </summary>
         void ITcpClientObserver.DataSentCallback(object sender, TcpDataTransferEventArgs e)
         {
-            if (e.Result != TransportResult.Success || e.SocketError != 0)
+            if (e.Result != TransportResult.NoError || e.SocketError != 0)
             {
                 LogWarning(string.Format("OCP.1 Error: Tx Command sent to {0} failed, Result Code = {1}, Socket Error Code = {2}", e.RemoteEP, e.Result, e.SocketError));
             }
@@ -891,7 +900,7 @@ namespace Minonia.AES70.Ocp1
 
             try
             {
-                if (e.Result == TransportResult.Success && e.Buffer !=null && e.Buffer.Length > 0)
+                if (e.Result == TransportResult.NoError && e.Buffer !=null && e.Buffer.Length > 0)
                 {
                     // A chunk shorter than a minimal message is dropped, unless it continues a
                     // partial message already held in rxBuffer.
@@ -959,7 +968,7 @@ namespace Minonia.AES70.Ocp1
                             }
 
                             // check if type is known
-                            if (rxBuffer[7] < (byte) OcpMessageType.OcaCommandResponse || rxBuffer[7] > (byte) OcpMessageType.OcaKeepAlive)
+                            if (rxBuffer[7] < (byte) OcpMessageType.Command || rxBuffer[7] > (byte) OcpMessageType.KeepAlive)
                             {
                                 // The range check accepts every byte value from OcaCommandResponse
                                 // to OcaKeepAlive, so it depends on the accepted message types
@@ -1003,16 +1012,16 @@ namespace Minonia.AES70.Ocp1
         {
             switch (so.MessageType)
             {
-                case OcpMessageType.OcaCommandNoResponse:
-                case OcpMessageType.OcaCommandResponse:
+                case OcpMessageType.CommandNR:
+                case OcpMessageType.Command:
                     DecodeCommand(so);
                     break;
-                case OcpMessageType.OcaNotification:
+                case OcpMessageType.Notification:
                     if (so.Message.Length <= 1024) LogVerbose("OCP.1 Rx Notification from " + so.Address + " = " + BitConverter.ToString(so.Message).Replace("-", " "));
                     else LogVerbose(string.Format("OCP.1 Rx Notification from {0} = {1} bytes received", so.Address, so.Message.Length));
                     DecodeNotification(so);
                     break;
-                case OcpMessageType.OcaResponse:
+                case OcpMessageType.Response:
                     if (so.Message.Length <= 1024) LogVerbose("OCP.1 Rx Response from " + so.Address + " = " + BitConverter.ToString(so.Message).Replace("-", " "));
                     else LogVerbose(string.Format("OCP.1 Rx Response from {0} = {1} bytes received", so.Address, so.Message.Length));
                     // Any response, matched or not, releases the queue. The next command is sent
@@ -1020,7 +1029,7 @@ namespace Minonia.AES70.Ocp1
                     DequeueNextMessage();
                     DecodeResponse(so);
                     break;
-                case OcpMessageType.OcaKeepAlive:
+                case OcpMessageType.KeepAlive:
                     DecodeKeepAlive(so);
                     break;
             }

@@ -25,10 +25,10 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // Label uses property 1, with get method 1 and set method 2.
             this.labelProp = new OcaPropertySync<OcaString>(parent: this, name: nameof(Label),
-                methodLevel: DefLevel, methodSeqNumber: 1, getPropertyMethodIndex: 1, setPropertyMethodIndex: 2);
+                defLevel: DefLevel, propertyIndex: 1, getterMethodIndex: 1, setterMethodIndex: 2);
             // Owner uses property 2 with get method 3, and the set index 0 makes it read-only.
             this.ownerProp = new OcaPropertySync<OcaONo>(parent: this, name: nameof(Owner),
-                methodLevel: DefLevel, methodSeqNumber: 2, getPropertyMethodIndex: 3, 0);
+                defLevel: DefLevel, propertyIndex: 2, getterMethodIndex: 3, 0);
         }
 
         // OcaAgent.Label: OcaString

@@ -11,6 +11,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 	[AttributeUsage(AttributeTargets.Class)]
 	public class OcaControlClassAttribute : Attribute
 	{
-
+		public bool IsSealed { get; set; }
+		public string PublicName { get; set; }
 	}
 }

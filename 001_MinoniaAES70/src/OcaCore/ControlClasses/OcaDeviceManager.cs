@@ -23,7 +23,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		{
 			// Verbose is needed here because the success log lines and the per-item manager lines
 			// are written through LogVerbose.
-			LogLevelThreshold = Utilities.LogLevel.Verbose ;
+			LogLevelThreshold = Minonia.Utilities.LogLevel.Verbose ;
 			ClassName = "OcaDeviceManager";
 			ObjectNumber = OcaManagerDefaultObjectNumbers.DeviceManager;
 

@@ -3,11 +3,7 @@ using Minonia.Utilities;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Minonia.AES70.OcaCore.Access;
 using Minonia.AES70.OcaCore.ControlDatatypes;
-using Minonia.AES70.OcaCore.DataTypes;
-using Minonia.AES70.OcaCore.ManagerDefinitions;
-using Minonia.AES70.OcaCore.ManagerPrototypes;
 
 namespace Minonia.AES70.OcaCore.ControlClasses
 {

@@ -9,7 +9,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
     public abstract class OcaEventHandler : OcaAgent
     {
         public static new readonly OcaClassIdentification ClassIdentification =
-            new OcaClassIdentification(classID: "1.2.8", fieldCount: 2);
+            new OcaClassIdentification(classID: "1.2.8", classVersion: 2);
 
         private const ushort DefLevel = 3;
         /// <summary>

@@ -2,11 +2,7 @@ using Minonia.AES70.Ocp1;
 using Minonia.Utilities;
 using System;
 using System.Threading.Tasks;
-using Minonia.AES70.OcaCore.Access;
 using Minonia.AES70.OcaCore.ControlDatatypes;
-using Minonia.AES70.OcaCore.DataTypes;
-using Minonia.AES70.OcaCore.ManagerDefinitions;
-using Minonia.AES70.OcaCore.ManagerPrototypes;
 
 namespace Minonia.AES70.OcaCore.ControlClasses
 {

@@ -15,7 +15,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
     public class OcaMediaClock : OcaAgent
     {
         public static new readonly OcaClassIdentification ClassIdentification =
-            new OcaClassIdentification(classID: "1.2.6", fieldCount: 2);
+            new OcaClassIdentification(classID: "1.2.6", classVersion: 2);
 
         private const ushort DefLevel = 3;
         private OcaPropertySync<OcaEnumItem> typeProp;

@@ -90,7 +90,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// </summary>
         /// <param name="state">New polarity state</param>
         public Task<(OcaStatus response, OcaPolarityState value)> SetState(bool state) =>
-            SetState(state ? OcaPolarityState.Inverted : OcaPolarityState.NotInverted);
+            SetState(state ? OcaPolarityState.Inverted : OcaPolarityState.NonInverted);
         /// <summary>
         /// Requests to set a new polarity state.
         /// </summary>
@@ -120,7 +120,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public void AssignValue(bool state)
         {
             // A value of true maps to Inverted, matching the SetState(bool) overload.
-            var polarityState = state ? OcaPolarityState.Inverted : OcaPolarityState.NotInverted;
+            var polarityState = state ? OcaPolarityState.Inverted : OcaPolarityState.NonInverted;
             AssignValue(polarityState);
         }
         /// <summary>

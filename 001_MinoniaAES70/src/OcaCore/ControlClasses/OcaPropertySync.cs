@@ -264,7 +264,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// This method sends an OCA command to the device via the parent object's gateway.
         /// If the command execution is successful (OcaStatus.OK), the return value is decoded from the response parameters.
         /// </remarks>
-        public async Task<(OcaStatus, TDatatype)> ExecuteCommand<TDatatype>(OcaMethodID methodID) where TDatatype : OcaDatatypesBase
+        public async Task<(OcaStatus Status, TDatatype Item)> ExecuteCommand<TDatatype>(OcaMethodID methodID) where TDatatype : OcaDatatypesBase
         {
             // On a non-OK status the returned value is still the default-constructed instance, not
             // null.
@@ -314,7 +314,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <remarks>
         /// This method sends an OCA command to the object's gateway and decodes the response parameters into an instance of the specified datatype if the execution was successful.
         /// </remarks>
-        public async Task<(OcaStatus, TDatatype)> ExecuteCommand<TDatatype>(OcaMethodID methodID, Ocp1OutboundParameters parameters) where TDatatype : OcaDatatypesBase
+        public async Task<(OcaStatus Status, TDatatype Item)> ExecuteCommand<TDatatype>(OcaMethodID methodID, Ocp1OutboundParameters parameters) where TDatatype : OcaDatatypesBase
         {
             var value = (TDatatype)Activator.CreateInstance(typeof(TDatatype));
             var response = await Parent.Gateway.SendCommandAsync(Parent.ObjectNumber, methodID, parameters).ConfigureAwait(false);

@@ -57,6 +57,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// HandlePropertyChanged routes incoming change events through this map, so a property
         /// missing here never sees its events.
         /// </summary>
+        public static readonly OcaClassIdentification ClassIdentification = new OcaClassIdentification("1", 2);
+
         internal ConcurrentDictionary<int, IOcaPropertySubscriber> Properties = new ConcurrentDictionary<int, IOcaPropertySubscriber>();
         private OcaPropertySync<OcaClassIdentification> classIdentificationProp;
 

@@ -111,22 +111,22 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// Taken from the cached bitstring, not from the GetNrBits reply, so this can differ from
         /// what the device just returned.
         /// </summary>
-        public ushort NrBits => rc.CurrentValue.NrBits.Value;
+        public ushort NrBits => readingProp.CurrentValue.NrBits.Value;
 
         public async Task<(OcaStatus, ushort)> GetNrBits()
         {
-            var response = await rc.ExecuteCommand<OcaUInt16>(getNtBitsMthdId).ConfigureAwait(false);
+            var response = await readingProp.ExecuteCommand<OcaUInt16>(getNtBitsMthdId).ConfigureAwait(false);
             // The log shows the cached bit count, not the value in the reply.
             LogResponse(response.Item1, $"[NrBits:{NrBits}]", nameof(GetNrBits));
             return (response.Item1, response.Item2.Value);
         }
 
-        public byte[] Bitstring => rc.CurrentValue.Bitstring;
+        public byte[] Bitstring => readingProp.CurrentValue.Bitstring;
 
         public async Task<(OcaStatus, byte[])> GetBitstring()
         {
-            var response = await rc.GetValueAsync().ConfigureAwait(false);
-            LogResponse(response, rc.ToString(), nameof(GetBitstring));
+            var response = await readingProp.GetValueAsync().ConfigureAwait(false);
+            LogResponse(response, readingProp.ToString(), nameof(GetBitstring));
             return (response, Bitstring);
         }
 
@@ -139,7 +139,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             var parameters = new Ocp1OutboundParameters(1);
             parameters.ParameterList.Add(new OcaUInt16(bitNr));
 
-            var response = await rc.ExecuteCommand<OcaBoolean>(this.getBitMthdId, parameters).ConfigureAwait(false);
+            var response = await readingProp.ExecuteCommand<OcaBoolean>(this.getBitMthdId, parameters).ConfigureAwait(false);
             LogResponse(response.Item1, $"[Bit{bitNr}:{response.Item2.Value}]", nameof(GetBit));
             return (response.Item1, response.Item2.Value);
         }
@@ -184,12 +184,12 @@ namespace Minonia.AES70.OcaCore.ControlClasses
                 ReadingChanged += handler;
         }
 
-        public bool Reading => rc.CurrentValue.Value;
+        public bool Reading => readingProp.CurrentValue.Value;
 
         public async Task<(OcaStatus, bool)> GetReading()
         {
-            var response = await rc.GetValueAsync().ConfigureAwait(false);
-            LogResponse(response, rc.ToString(), nameof(GetReading));
+            var response = await readingProp.GetValueAsync().ConfigureAwait(false);
+            LogResponse(response, readingProp.ToString(), nameof(GetReading));
             return (response, Reading);
         }
 
@@ -211,7 +211,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 
             // Sets only the local cache to false without any device call, matching a non-latching
             // reading that returns to its idle state.
-            rc.AssignValue(new OcaBoolean(false));
+            readingProp.AssignValue(new OcaBoolean(false));
         }
 
         public static readonly OcaClassIdentification ClassIdentification = new OcaClassIdentification("1.1.2.1.1", 2);

@@ -74,7 +74,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// See OcaStringSensor.String.
         /// </summary>
         public string String
-            => rc.CurrentValue.Value;
+            => readingProp.CurrentValue.Value;
 
         /// <summary>
         /// See OcaStringSensor.GetString.
@@ -84,9 +84,9 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // ConfigureAwait(false) lets the rest of the method resume on any thread, so nothing
             // after this await may rely on the caller's context.
-            OcaStatus response = await rc.GetValueAsync()
+            OcaStatus response = await readingProp.GetValueAsync()
                 .ConfigureAwait(false);
-            LogResponse(response, rc.ToString(), "GetString");
+            LogResponse(response, readingProp.ToString(), "GetString");
 
             // The returned string is whatever is cached after the request, so check the status
             // before trusting it.

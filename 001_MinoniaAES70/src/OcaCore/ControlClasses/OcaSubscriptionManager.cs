@@ -146,7 +146,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <param name="eventData"></param>
         private void HandleSynchronizeState(OcaEventData eventData)
         {
-            stateProp.AssignValue(new OcaEnumItem((byte) OcaSubscriptionManagerState.Active));
+            stateProp.AssignValue(new OcaEnumItem((byte) OcaSubscriptionManagerState.Normal));
             OnStateChanged();
             // Decoded after StateChanged is raised, so handlers see the previous object list, not
             // the one carried by this event.

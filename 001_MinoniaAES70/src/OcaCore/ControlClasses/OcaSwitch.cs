@@ -336,9 +336,9 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             var response = await positionNamesProp.ExecuteCommand<OcaString>(getPositionNameMethodID, parameters)
                 .ConfigureAwait(false);
 
-            LogResponse(response.Status, $"[Name:{response.Value}]",nameof(GetPositionName));
+            LogResponse(response.Status, $"[Name:{response.Item}]",nameof(GetPositionName));
 
-            return (response.Status, response.Value.Value);
+            return (response.Status, response.Item.Value);
         }
 
         /// <summary>
@@ -444,9 +444,9 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             var response = await positionEnableProp.ExecuteCommand<OcaBoolean>(getPositionEnabledMethodID, parameters)
                 .ConfigureAwait(false);
 
-            LogResponse(response.Status, $"[Enabled:{response.Value}]",nameof(GetPositionEnabled));
+            LogResponse(response.Status, $"[Enabled:{response.Item}]",nameof(GetPositionEnabled));
 
-            return (response.Status, response.Value.Value);
+            return (response.Status, response.Item.Value);
         }
 
         /// <summary>

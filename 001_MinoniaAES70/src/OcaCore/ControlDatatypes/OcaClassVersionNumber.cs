@@ -1,5 +1,4 @@
 using Minonia.Utilities;
-using Minonia.Utilities.Extensions;
 using System;
 
 namespace Minonia.AES70.OcaCore.ControlDatatypes

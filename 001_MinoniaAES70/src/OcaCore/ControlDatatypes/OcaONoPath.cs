@@ -1,4 +1,3 @@
-using Minonia.Utilities.Extensions;
 using System;
 
 namespace Minonia.AES70.OcaCore.ControlDatatypes

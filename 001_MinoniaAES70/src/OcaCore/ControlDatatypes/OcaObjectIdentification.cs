@@ -1,5 +1,3 @@
-using Minonia.Utilities.Extensions;
-using Minonia.Utilities.Reflection;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using Minonia.Utilities;
-using Minonia.Utilities.Extensions;
 using System;
 using System.Collections;
 

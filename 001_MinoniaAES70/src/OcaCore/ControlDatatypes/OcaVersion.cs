@@ -1,4 +1,3 @@
-using Minonia.AES70.OcaCore.Contracts;
 using Minonia.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Minonia.AES70.OcaCore.ControlClasses;
+using Minonia.AES70.OcaCore.ControlDatatypes;
+using Minonia.AES70.Ocp1;
+using MixerStandIn;
+using Xunit;
+
+namespace Minonia.Tests
+{
+    /// <summary>A stand-in mixer on 127.0.0.1 and gateways connected to it.</summary>
+    public sealed class Mixer : IDisposable
+    {
+        public readonly MixerDevice Device;
+        private readonly List<Ocp1Gateway> gateways = new List<Ocp1Gateway>();
+
+        public Mixer()
+        {
+            Device = new MixerDevice(IPAddress.Loopback, TransportTests.FreePort());
+            Device.Start();
+        }
+
+        public Ocp1Gateway Connect(Inbox<OcpConnectionState> states = null)
+        {
+            var gateway = new Ocp1Gateway(TransportTests.Loopback(), "127.0.0.1", Device.Port);
+            gateways.Add(gateway);
+            var connected = new Inbox<OcpConnectionState>();
+            gateway.ConnectionStateChanged += (s, e) => { connected.Add(e.State); states?.Add(e.State); };
+            gateway.Connect();
+            connected.Next(s => s == OcpConnectionState.Connected);
+            return gateway;
+        }
+
+        public void Dispose()
+        {
+            foreach (var g in gateways) { g.Disconnect(); g.Dispose(); }
+            Device.Dispose();
+        }
+    }
+
+    public class GatewayTests
+    {
+        [Fact]
+        public void GatewayReportsConnectingConnectedAndDisconnected()
+        {
+            using var mixer = new Mixer();
+            var states = new Inbox<OcpConnectionState>();
+            var gateway = mixer.Connect(states);
+            Assert.Equal(OcpConnectionState.Connecting, states.Next());
+            Assert.Equal(OcpConnectionState.Connected, states.Next());
+            Assert.True(gateway.IsConnected);
+
+            gateway.Disconnect();
+            Assert.Equal(OcpConnectionState.Disconnected, states.Next());
+            Assert.False(gateway.IsConnected);
+        }
+
+        [Fact]
+        public void GatewayReportsARefusedPortAsNotReachable()
+        {
+            using var gateway = new Ocp1Gateway(TransportTests.Loopback(), "127.0.0.1", TransportTests.FreePort());
+            var states = new Inbox<OcpConnectionState>();
+            gateway.ConnectionStateChanged += (s, e) => states.Add(e.State);
+            gateway.Connect();
+            states.Next(s => s == OcpConnectionState.HostNotReachable);
+            Assert.False(gateway.IsConnected);
+        }
+
+        [Fact]
+        public async Task GatewayReportsAPeerThatStopsAnsweringAsLostHeartbeat()
+        {
+            using var mixer = new Mixer();
+            var states = new Inbox<OcpConnectionState>();
+            var gateway = mixer.Connect(states);
+            // One round trip, so the stand-in's keep-alive answer has arrived before it goes quiet.
+            await new OcaDeviceManager(gateway).GetDeviceName();
+            mixer.Device.Silent = true;
+            // The stand-in states a 1 s keep-alive, so the gateway gives up after 3 s of silence.
+            states.Next(s => s == OcpConnectionState.LostHeartbeat, 10000);
+            Assert.False(gateway.IsConnected);
+        }
+
+        [Fact]
+        public async Task ProxiesCallMethodsAndGetAndSetProperties()
+        {
+            using var mixer = new Mixer();
+            var gateway = mixer.Connect();
+
+            var deviceManager = new OcaDeviceManager(gateway);
+            var name = await deviceManager.GetDeviceName();
+            Assert.Equal((OcaStatus.OK, "MXE5 Stand-in"), (name.Status, name.Value));
+            Assert.Equal("SN-0001", (await deviceManager.GetSerialNumber()).Value);
+            Assert.Equal("MXE5", (await deviceManager.GetModelDescription()).Value.Name);
+
+            var gain = new OcaGain(gateway, mixer.Device.Find("fixed/gain_input/3").ONo);
+            Assert.Equal((OcaStatus.OK, -20f), await gain.SetGain(-20));
+            Assert.Equal((OcaStatus.OK, -20f), await gain.GetGain());
+            Assert.Equal((-80f, 12f), (gain.MinGain, gain.MaxGain));
+
+            var missing = new OcaGain(gateway, 9);
+            Assert.Equal(OcaStatus.BadONo, (await missing.GetGain()).response);
+        }
+
+        [Fact]
+        public async Task ASubscribedProxyFollowsASetFromAnotherController()
+        {
+            using var mixer = new Mixer();
+            uint ono = mixer.Device.Find("dsp/overlay/input_level/channel/0/mute").ONo;
+            var first = mixer.Connect();
+            var watched = new OcaMute(first, ono);
+            var changes = new Inbox<OcaMuteState>();
+            Assert.Equal(OcaStatus.OK, await watched.AddPropertyChangedSubscription(new OcaSubscriptionManager(first)));
+            watched.StateChanged += (s, e) => changes.Add(watched.State);
+
+            var other = new OcaMute(mixer.Connect(), ono);
+            Assert.Equal(OcaStatus.OK, (await other.SetState(OcaMuteState.Muted)).response);
+
+            Assert.Equal(OcaMuteState.Muted, changes.Next(s => s == OcaMuteState.Muted));
+        }
+
+        [Fact]
+        public async Task RootBlockFindsAnObjectByRole()
+        {
+            using var mixer = new Mixer();
+            var block = new OcaBlock(mixer.Connect(), 100);
+            const string role = "dsp/overlay/zone_mixer/zone/2/input/5/pan_balance";
+
+            var result = await block.FindObjectsByRoleRecursive(new OcaString(role), OcaStringComparisonType.Exact,
+                new OcaClassID(), new OcaObjectSearchResultFlags());
+
+            Assert.Equal(OcaStatus.OK, result.Status);
+            var match = Assert.Single(result.Match);
+            Assert.Equal(mixer.Device.Find(role).ONo, match.ONo.Value);
+            Assert.Equal(role, match.Role.Value);
+            Assert.Equal("1.1.1.6", string.Join(".", match.ClassIdentification.ClassID.Fields.Select(f => f.Value)));
+        }
+
+        [Fact]
+        public void Ocp1ServerAnswersAKeepAlive()
+        {
+            using var server = new Ocp1Server();
+            server.StartServer();
+            try
+            {
+                using var client = new TcpClient();
+                client.Connect(IPAddress.Loopback, 1234);
+                var stream = client.GetStream();
+                stream.ReadTimeout = 5000;
+                var keepAlive = new Ocp1KeepAlive(5, false).Encode();
+                stream.Write(keepAlive);
+
+                var answer = new byte[keepAlive.Length];
+                int read = 0;
+                while (read < answer.Length) read += stream.Read(answer, read, answer.Length - read);
+                Assert.Equal(keepAlive, answer);
+            }
+            finally
+            {
+                server.StopServer();
+            }
+        }
+    }
+}
