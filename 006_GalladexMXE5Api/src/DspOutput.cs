@@ -81,7 +81,7 @@ namespace Galladex.MXE5Api
             }
 
             // Validate controller and block ID
-            if (blockID < 1 || blockID > 100)
+            if (blockID < 1 || blockID > 24)
             {
                 LogWarning($"MXE5 Dsp Output Control error: Block ID {blockID} is invalid, must be between 1 and {24}");
                 return;

@@ -2,8 +2,6 @@ using Minonia.AES70.OcaCore;
 using Minonia.AES70.OcaCore.ControlClasses;
 using System;
 using System.Collections.Concurrent;
-using Minonia.AES70.OcaCore.Windows;
-using Minonia.AES70.OcaCore.Networking;
 using Minonia.Transport;
 
 namespace Galladex.MXE5Api

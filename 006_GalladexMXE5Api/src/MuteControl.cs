@@ -22,7 +22,7 @@ namespace Galladex.MXE5Api
 
             // The state that, when leaving it, releases the other group members: Off normally, On
             // when the interlock is inverted.
-            var mute = InvertInterlock ? OcaMuteState.On : OcaMuteState.Off;
+            var mute = InvertInterlock ? OcaMuteState.Muted : OcaMuteState.Unmuted;
 
 			// The group is only cleared when this toggle is about to become active, so turning an
 			// active member off leaves the rest alone.
@@ -43,7 +43,7 @@ namespace Galladex.MXE5Api
 			
 			// The new state comes from the locally cached state, not from a reply to the group
 			// writes above.
-			var val = Control.State == OcaMuteState.On ? OcaMuteState.Off : OcaMuteState.On;
+			var val = Control.State == OcaMuteState.Muted ? OcaMuteState.Unmuted : OcaMuteState.Muted;
 			Control.SetState(val).SafeFireAndForget(ex => LogException(ex.ToString()));
 		}
 
@@ -61,17 +61,17 @@ namespace Galladex.MXE5Api
 
 		public override void SetTrue()
 		{
-			if (Control.State == OcaMuteState.On) return;
+			if (Control.State == OcaMuteState.Muted) return;
 
-			Control.SetState(OcaMuteState.On)
+			Control.SetState(OcaMuteState.Muted)
 				.SafeFireAndForget(ex => LogException(ex.ToString()));
 		}
 
 		public override void SetFalse()
 		{
-			if (Control.State == OcaMuteState.Off) return;
+			if (Control.State == OcaMuteState.Unmuted) return;
 
-			Control.SetState(OcaMuteState.Off)
+			Control.SetState(OcaMuteState.Unmuted)
 				.SafeFireAndForget(ex => LogException(ex.ToString()));
 		}
 
@@ -80,9 +80,9 @@ namespace Galladex.MXE5Api
 			// With an inverted interlock the reported value is flipped, so 1 means unmuted.
 			int value = 0;
 			if (InvertInterlock)
-				value = Control.State == OcaMuteState.On ? 0 : 1;
+				value = Control.State == OcaMuteState.Muted ? 0 : 1;
 			else
-				value = Control.State == OcaMuteState.On ? 1 : 0;
+				value = Control.State == OcaMuteState.Muted ? 1 : 0;
 
 			OnStateChanged(new SimplUShortEventArgs((ushort)value));
 		}

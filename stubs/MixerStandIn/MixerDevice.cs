@@ -85,6 +85,11 @@ namespace MixerStandIn
                     yield return ($"dsp/overlay/{block}/channel/{i}/mute", mute);
                     yield return ($"dsp/overlay/{block}/channel/{i}/polarity", boolean);
                 }
+            for (int i = 0; i < 100; i++)
+            {
+                yield return ($"virtual/analog/{i}", "1.1.1.1.10");
+                yield return ($"virtual/logic/{i}", boolean);
+            }
             for (int z = 0; z < 24; z++)
             {
                 string zone = $"dsp/overlay/zone_mixer/zone/{z}";
@@ -111,12 +116,12 @@ namespace MixerStandIn
             byte[] F(float v) => new WireWriter().F32(v).ToArray();
             switch (classId)
             {
-                case "1.1.1.5": o.Add(4, 1, 1, 2, F(0), F(-80), F(12)); break;      // OcaGain, dB
+                case "1.1.1.5": o.Add(4, 1, 1, 2, F(0), F(role.StartsWith("fixed/") ? 0 : -80), F(role.StartsWith("fixed/") ? 60 : 12)); break; // OcaGain, dB
                 case "1.1.1.6": o.Add(4, 1, 1, 2, F(0), F(-1), F(1)); break;        // OcaPanBalance
                 case "1.1.1.2": o.Add(4, 1, 1, 2, new byte[] { 2 }); break;         // OcaMute, Unmuted
                 case "1.1.1.1.1": o.Add(5, 1, 1, 2, new byte[] { 0 }); break;       // OcaBooleanActuator
-                case "1.1.2.1.1": o.Add(5, 1, 1, 0, new byte[] { 0 }); break;       // OcaBooleanSensor
-                case "1.1.1.1.10": o.Add(5, 1, 1, 2, F(0), F(0), F(65535)); break;  // OcaFloat32Actuator
+                case "1.1.2.1.1": o.Add(5, 1, 1, 0, new byte[] { 0 }).Add(3, 1, 1, 0, new byte[] { 1 }); break; // OcaBooleanSensor, reading state Valid
+                case "1.1.1.1.10": o.Add(5, 1, 1, 2, F(0), F(-32768), F(32767)); break; // OcaFloat32Actuator
             }
             Register(o);
         }

@@ -96,7 +96,7 @@ namespace Minonia.Tests
             Assert.Equal("SN-0001", (await deviceManager.GetSerialNumber()).Value);
             Assert.Equal("MXE5", (await deviceManager.GetModelDescription()).Value.Name);
 
-            var gain = new OcaGain(gateway, mixer.Device.Find("fixed/gain_input/3").ONo);
+            var gain = new OcaGain(gateway, mixer.Device.Find("dsp/overlay/output_level/channel/3/level").ONo);
             Assert.Equal((OcaStatus.OK, -20f), await gain.SetGain(-20));
             Assert.Equal((OcaStatus.OK, -20f), await gain.GetGain());
             Assert.Equal((-80f, 12f), (gain.MinGain, gain.MaxGain));

@@ -24,7 +24,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			readingStateProp = new OcaPropertySync<OcaEnumItem>(
 				parent: this,
 				name: "ReadingState",
-				defLevel: DefLevel
+				defLevel: DefLevel,
+				getterMethodIndex: 1
 				);
 		}
 
