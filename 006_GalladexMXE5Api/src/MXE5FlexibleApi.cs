@@ -112,9 +112,10 @@ namespace Galladex.MXE5Api
 
         private void HandleConnectionStateChanged(object sender, OcpConnectionStateChangedEventArgs e)
         {
+            // The gateway may report Connecting after Connected, so Connecting resets nothing.
             if (e.State == OcpConnectionState.Connected)
                 SubscribeAll().SafeFireAndForget(ex => LogException(ex.ToString()));
-            else if (!e.IsConnected)
+            else if (e.State != OcpConnectionState.Connecting)
                 ResetState();
         }
 

@@ -20,7 +20,7 @@ namespace Minonia.Tests
 
         public Mixer()
         {
-            Device = new MixerDevice(IPAddress.Loopback, TransportTests.FreePort());
+            Device = new MixerDevice(IPAddress.Loopback, 0);
             Device.Start();
         }
 

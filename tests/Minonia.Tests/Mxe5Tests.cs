@@ -21,7 +21,10 @@ namespace Minonia.Tests
 
         public Controller()
         {
-            Device = new MixerDevice(IPAddress.Loopback, TransportTests.FreePort());
+            // As in a control program, no synchronization context: xunit's would wait at the end
+            // of the test for fire-and-forget sets whose answers a disconnect drops.
+            SynchronizationContext.SetSynchronizationContext(null);
+            Device = new MixerDevice(IPAddress.Loopback, 0);
             Device.Start();
             Api.Initialize(Id, "127.0.0.1", Device.Port);
         }

@@ -38,17 +38,24 @@ namespace Minonia.Tests
             return port;
         }
 
+        /// <summary>A server on a port the system picks, so no other socket can take it first.</summary>
+        private static TcpServer StartServer(ITcpServerObserver observer, out int port)
+        {
+            var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, 0));
+            server.RegisterObserver(observer);
+            server.Start();
+            port = ((IPEndPoint)server.ServerSocket.LocalEndPoint).Port;
+            return server;
+        }
+
         internal static NetworkInterface Loopback()
             => NetworkInterface.GetAllNetworkInterfaces()[NetworkInterface.LoopbackInterfaceIndex];
 
         [Fact]
         public void TcpTransportAndServerExchangeDataAndReportDisconnectOnBothSides()
         {
-            int port = FreePort();
             var serverObserver = new ServerObserver();
-            using var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, port));
-            server.RegisterObserver(serverObserver);
-            server.Start();
+            using var server = StartServer(serverObserver, out int port);
 
             var clientObserver = new ClientObserver();
             using var client = new TcpTransport(IPAddress.Loopback);
@@ -71,11 +78,8 @@ namespace Minonia.Tests
         [Fact]
         public void ServerClosingASessionIsReportedToTheClientAsHostShutdown()
         {
-            int port = FreePort();
             var serverObserver = new ServerObserver();
-            using var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, port));
-            server.RegisterObserver(serverObserver);
-            server.Start();
+            using var server = StartServer(serverObserver, out int port);
             var clientObserver = new ClientObserver();
             using var client = new TcpTransport();
             client.RegisterObserver(clientObserver);
@@ -91,11 +95,8 @@ namespace Minonia.Tests
         [Fact]
         public void TcpTransportProviderConnectsAndPassesDataAndStateToItsObserver()
         {
-            int port = FreePort();
             var serverObserver = new ServerObserver();
-            using var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, port));
-            server.RegisterObserver(serverObserver);
-            server.Start();
+            using var server = StartServer(serverObserver, out int port);
 
             var observer = new ClientObserver();
             using var provider = new TcpTransportProvider(Loopback());
