@@ -212,7 +212,7 @@ namespace Minonia.AES70.Discovery
                 {
                     OmneoDevice device = new OmneoDevice();
                     device.HostName = e.HostName;
-                    device.ServiceType = OcpServiceType.OmneoOnly;
+                    device.ServiceType = OcpServiceType.Insecure;
                     device.IPAddress = e.Address;
                     device.Port = e.Port;
                     getDetailsQueue.Enqueue(device);
@@ -223,7 +223,7 @@ namespace Minonia.AES70.Discovery
                     LogInformation($"{nameof(OmneoDiscovery)} found secure OCA device {e.HostName} at {e.Address}:{e.Port}");
                     OmneoDevice device = new OmneoDevice();
                     device.HostName = e.HostName;
-                    device.ServiceType = OcpServiceType.OmneoSecure;
+                    device.ServiceType = OcpServiceType.Secure;
                     device.IPAddress = e.Address;
                     device.Port = e.Port;
                     string secureHostName = device.HostName + ".ocasec";
@@ -359,7 +359,7 @@ namespace Minonia.AES70.Discovery
             // cache changes only through HandleIdentified's comparison.
             foreach (var item in discoveredDevices)
             {
-                if (item.Value.ServiceType == OcpServiceType.OmneoOnly)
+                if (item.Value.ServiceType == OcpServiceType.Insecure)
                 {
                     if (!getDetailsQueue.Contains(item.Value))
                     {

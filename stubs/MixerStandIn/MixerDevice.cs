@@ -52,6 +52,7 @@ namespace MixerStandIn
         {
             KeepAliveSeconds = keepAliveSeconds;
             listener = new TcpListener(address, port);
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 
             Register(new DeviceObject { ONo = DeviceManagerONo, ClassId = "1.3.1", Role = "DeviceManager" }
                 .Add(3, 1, 2, 0, new byte[] { 0, 0x00, 0x1B, 0x66, 0x4D, 0x58, 0x45, 0x35 })

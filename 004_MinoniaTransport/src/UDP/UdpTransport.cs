@@ -189,6 +189,12 @@ namespace Minonia.Transport.UDP
         /// </summary>
         IPEndPoint localEP;
 
+        /// <summary>
+        /// The adapter address given to the constructor: multicast groups are joined, and
+        /// multicast sent, on it (the socket itself is bound to any address).
+        /// </summary>
+        IPAddress adapterAddress = IPAddress.Any;
+
         Socket transport;
 
         int isOpen;
@@ -291,6 +297,7 @@ namespace Minonia.Transport.UDP
         private void Initialize(IPEndPoint localEndPoint, int peerPort)
         {
             localEP = localEndPoint;
+            adapterAddress = localEndPoint.Address;
             PeerPort = peerPort;
         }
 
@@ -347,6 +354,8 @@ namespace Minonia.Transport.UDP
                 // The UDP socket has no connection state, so bind it to the local port, then
                 // immediately begin waiting for any incoming data.
                 transport.Bind(new IPEndPoint(IPAddress.Any, localEP.Port));
+                if (!adapterAddress.Equals(IPAddress.Any))
+                    transport.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, adapterAddress.GetAddressBytes());
 
                 IsOpen = true;
 
@@ -597,9 +606,8 @@ namespace Minonia.Transport.UDP
             if (multicastAddress == null)
                 throw new ArgumentNullException("multicastAddress");
 
-            // Requires an open socket. The interface passed is localEP.Address, which after
-            // OpenSocket is the bound Any address.
-            MulticastOption mcastOption = new MulticastOption(multicastAddress, localEP.Address);
+            // Requires an open socket. The group is joined on the adapter's address.
+            MulticastOption mcastOption = new MulticastOption(multicastAddress, adapterAddress);
             transport.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, mcastOption);
         }
 
@@ -608,8 +616,8 @@ namespace Minonia.Transport.UDP
             if (multicastAddress == null)
                 throw new ArgumentNullException("multicastAddress");
 
-            // Leaves the membership without naming an interface.
-            MulticastOption mcastOption = new MulticastOption(multicastAddress);
+            // Leaves the membership on the adapter it was joined on.
+            MulticastOption mcastOption = new MulticastOption(multicastAddress, adapterAddress);
             transport.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.DropMembership, mcastOption);
         }
 
