@@ -462,13 +462,14 @@ namespace Minonia.AES70.Ocp1
                 if (System.Net.IPAddress.TryParse(IPAddress, out addr))
                 {
                     var ep = new IPEndPoint(addr, Port);
-                    bool res = transport.Connect(ep, (ITcpTransportObserver)this);
                     string msg =
                         string.Format("OCP.1 Gateway is connecting to OCA device at {0}:{1}", IPAddress, Port);
                     LogDebug(msg);
+                    // Raised before connecting, since the transport can report Connected at once.
                     OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(false,
                                                                                     OcpConnectionState.Connecting,
                                                                                     msg));
+                    bool res = transport.Connect(ep, (ITcpTransportObserver)this);
                 }
             }
             catch (Exception ex)

@@ -112,7 +112,7 @@ namespace Galladex.MXE5Api
 
         private void HandleConnectionStateChanged(object sender, OcpConnectionStateChangedEventArgs e)
         {
-            // The gateway may report Connecting after Connected, so Connecting resets nothing.
+            // Every other state but Connecting means the connection is gone.
             if (e.State == OcpConnectionState.Connected)
                 SubscribeAll().SafeFireAndForget(ex => LogException(ex.ToString()));
             else if (e.State != OcpConnectionState.Connecting)
