@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
@@ -1066,11 +1067,15 @@ namespace Minonia.AES70.Ocp1
                     return;
                 }
 
-                // decode each notification
+                // decode each notification from its own bytes (its parameters run to the end of
+                // what it is given), then move past it
                 for (int j = 0; j < msgCount.Value; j++)
                 {
+                    var ntfSize = new OcaUInt32();
+                    ntfSize.Decode(so.Message, i);
                     var ntf = new Ocp1Notification();
-                    ntf.Decode(so.Message, i);
+                    ntf.Decode(so.Message.Skip(i).Take((int)ntfSize.Value).ToArray(), 0);
+                    i += (int)ntfSize.Value;
                     OnNotificationReceived(new Ocp1NtfEventArgs(ntf));
                 }
             }

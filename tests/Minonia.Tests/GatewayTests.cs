@@ -123,6 +123,33 @@ namespace Minonia.Tests
         }
 
         [Fact]
+        public void GatewayRaisesEachNotificationOfOneMessage()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using var gateway = new Ocp1Gateway(TransportTests.Loopback(), "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            var received = new Inbox<(uint, byte)>();
+            gateway.NotificationReceived += (s, e) => received.Add((e.Notification.TargetONo.Value, e.Notification.Parameters.EventData.EventParameters[0]));
+            gateway.Connect();
+            using var peer = listener.AcceptTcpClient();
+            listener.Stop();
+
+            var body = new List<byte>();
+            foreach (var (ono, value) in new[] { (10001u, (byte)7), (10002u, (byte)9) })
+            {
+                var ntf = new Ocp1Notification(new OcaUInt32(), new OcaONo(ono), new OcaMethodID(3, 1),
+                    new Ocp1NtfParams(new OcaUInt8(2), new OcaBlob(), new Ocp1EventData(new OcaEvent(new OcaONo(ono), new OcaEventID(1, 1)), new[] { value })));
+                ntf.NotificationSize.Value = (uint)ntf.EncodedSize;
+                body.AddRange(ntf.Encode());
+            }
+            var header = new Ocp1Header { ProtocolVersion = 1, MessageSize = Ocp1Header.OCP1_HEADER_SIZE + body.Count, MessageType = OcpMessageType.Notification, MessageCount = 2 };
+            peer.GetStream().Write(header.Encode().Concat(body).ToArray());
+
+            Assert.Equal((10001u, (byte)7), received.Next());
+            Assert.Equal((10002u, (byte)9), received.Next());
+        }
+
+        [Fact]
         public async Task RootBlockFindsAnObjectByRole()
         {
             using var mixer = new Mixer();
