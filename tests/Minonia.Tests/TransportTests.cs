@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
@@ -69,6 +70,13 @@ namespace Minonia.Tests
             serverObserver.Events.Next(e => e == "data:ping");
             server.SendAsync(serverObserver.SessionId, Encoding.ASCII.GetBytes("pong"));
             clientObserver.Events.Next(e => e == "data:pong");
+
+            // A burst of numbered tokens reaches the server's observer in the order sent.
+            var tokens = Enumerable.Range(0, 3000).Select(n => $"S{n:D7} ").ToList();
+            foreach (var token in tokens) client.SendAsync(Encoding.ASCII.GetBytes(token));
+            var received = new StringBuilder();
+            while (received.Length < tokens.Count * 9) received.Append(serverObserver.Events.Next(e => e.StartsWith("data:")).Substring(5));
+            Assert.Equal(string.Concat(tokens), received.ToString());
 
             client.Disconnect();
             clientObserver.Events.Next(e => e == "state:Disconnected");

@@ -504,9 +504,9 @@ namespace Minonia.Transport.TCP
                 // 300-byte array.
                 byte[] buffer = new byte[e.BytesTransferred];
                 Array.Copy(e.Buffer, buffer, e.BytesTransferred);
-                // Raised on the thread pool so handlers do not delay the next receive; handlers
-                // for successive chunks may therefore run concurrently and out of order.
-                Task.Run(() => this.OnDataReceived(new TcpPayloadEventArgs((IPEndPoint)stateObject.socket.RemoteEndPoint, buffer, stateObject.sessionId)));
+                // Raised inline on the receive thread, so chunks are delivered in order and the
+                // next receive is not posted until handlers return.
+                this.OnDataReceived(new TcpPayloadEventArgs((IPEndPoint)stateObject.socket.RemoteEndPoint, buffer, stateObject.sessionId));
 
                 // On synchronous completion Completed is not raised, so the next chunk is handled
                 // by recursion.
