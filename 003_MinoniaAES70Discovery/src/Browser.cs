@@ -90,11 +90,12 @@ namespace Minonia.Discovery.MDNS
         }
 
         /// <summary>
-        /// Forgets an instance ("name._oca._tcp.local"), so a later answer reports it again.
+        /// Forgets an instance ("name._oca._tcp.local"), so a later answer reports it again. The
+        /// name is compared in the form the records are keyed in (a space written as \032).
         /// </summary>
         public bool TryRemoveRecord(string instanceName)
         {
-            lock (recordLock) return instances.Remove(instanceName);
+            lock (recordLock) return instances.Remove(new DomainName(instanceName).ToString());
         }
 
         private void Send(IEnumerable<Question> questions)

@@ -139,6 +139,11 @@ namespace Minonia.Tests
             {
                 mixer.Signal("CONT");
             }
+
+            // The same instance name, advertised again, is found and identified again.
+            mixer.Dispose();
+            using var again = new AdvertisedMixer("MXE5 Test D", 41005);
+            Assert.Equal(41005, added.Next(d => d.HostName == "MXE5 Test D", 10000).Port);
         }
 
         private class UdpObserver : IUdpTransportObserver
