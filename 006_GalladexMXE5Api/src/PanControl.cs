@@ -23,10 +23,10 @@ namespace Galladex.MXE5Api
 			var ctrl = sender as OcaPanBalance;
 			if (ctrl == null) return;
 
-			// The device position runs -1 to 1 and is scaled to -100..100; 0.25 becomes 25, shown
-			// as "25 R".
+			// The device position runs -1 to 1 and is scaled to -100..100 and rounded to the nearest
+			// step; 0.25 becomes 25, shown as "25 R".
 			var value = ctrl.Position * 100;
-			var val = (short)value;
+			var val = (short)Math.Round(value);
 
 			if (!Ramper.IsEnabled)
 				Ramper.CurrentValue = val;

@@ -162,6 +162,7 @@ namespace Minonia.Tests
             a.Initialize(c.Id, 1, 1, "zone-1-inputs");
             b.Initialize(c.Id, 1, 2, "zone-1-inputs");
             var pan = Watch<SimplStringEventArgs>(h => a.PanTextChanged += h);
+            var panValue = Watch<SimplShortEventArgs>(h => a.PanChanged += h);
             var muteA = Watch<SimplUShortEventArgs>(h => a.MuteChanged += h);
             var muteB = Watch<SimplUShortEventArgs>(h => b.MuteChanged += h);
             c.Api.Connect();
@@ -169,8 +170,9 @@ namespace Minonia.Tests
             muteA.Next(e => e.Value == 0);
             muteB.Next(e => e.Value == 0);
 
-            a.SetPan(25);
-            pan.Next(e => e.Value == "25 R");
+            a.SetPan(53);
+            Assert.Equal(53, panValue.Next(e => e.Value > 0).Value);
+            pan.Next(e => e.Value == "53 R");
             a.SetPan(-25);
             pan.Next(e => e.Value == "25 L");
 
