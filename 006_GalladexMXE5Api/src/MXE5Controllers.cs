@@ -1,5 +1,6 @@
 using Minonia.AES70.OcaCore.ControlClasses;
 using System.Collections.Concurrent;
+using Minonia.Utilities;
 
 namespace Galladex.MXE5Api
 {
@@ -8,6 +9,15 @@ namespace Galladex.MXE5Api
     /// </summary>
     public static class MXE5Controllers
     {
+        /// <summary>
+        /// Sends the module's log to the Crestron console. Every block's Initialize and the
+        /// controller's pass through here, so a warning is printed whichever starts first.
+        /// </summary>
+        static MXE5Controllers()
+        {
+            LoggingRoot.RegisterLogger(CrestronLogger.GetLogger());
+        }
+
         /// <summary>
         /// Retrieves the list of all active MXE5FlexibleApi instances.
         /// </summary>

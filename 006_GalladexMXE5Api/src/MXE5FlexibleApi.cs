@@ -47,12 +47,10 @@ namespace Galladex.MXE5Api
         public bool IsConnected => gateway != null && gateway.IsConnected;
 
         /// <summary>
-        /// Registers this controller under its ID, so block objects can find it, and sends the
-        /// module's log to the Crestron console.
+        /// Registers this controller under its ID, so block objects can find it.
         /// </summary>
         public void Initialize(ushort controllerID, string ipAddress, int port)
         {
-            LoggingRoot.RegisterLogger(CrestronLogger.GetLogger());
             ControllerID = controllerID;
             IPAddress = ipAddress;
             Port = port;
