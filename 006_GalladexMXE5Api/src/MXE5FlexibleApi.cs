@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using Minonia.AES70.OcaCore.ControlClasses;
@@ -65,7 +66,7 @@ namespace Galladex.MXE5Api
             if (gateway != null) Disconnect();
 
             NetworkInterface adapter = NetworkInformation.GetDefaultAdapter()
-                ?? NetworkInterface.GetAllNetworkInterfaces()[NetworkInterface.LoopbackInterfaceIndex];
+                ?? NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback);
             gateway = new Ocp1Gateway(adapter, IPAddress, Port);
             gateway.ConnectionStateChanged += HandleConnectionStateChanged;
             subscriptionManager = new OcaSubscriptionManager(gateway);

@@ -50,7 +50,7 @@ namespace Minonia.Tests
         }
 
         internal static NetworkInterface Loopback()
-            => NetworkInterface.GetAllNetworkInterfaces()[NetworkInterface.LoopbackInterfaceIndex];
+            => NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback);
 
         [Fact]
         public void TcpTransportAndServerExchangeDataAndReportDisconnectOnBothSides()
