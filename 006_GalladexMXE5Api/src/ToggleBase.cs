@@ -6,8 +6,9 @@ using Minonia.Utilities;
 namespace Galladex.MXE5Api
 {
     /// <summary>
-    /// Base of the two-state controls. Controls registered under one interlock group name release
-    /// each other when one of them becomes active; a toggle inside the debounce window is dropped.
+    /// Base of the two-state controls. When Toggle() makes one of the controls registered under an
+    /// interlock group name active, it releases the others; SetTrue() (and so a block's SetState(1))
+    /// does not. A toggle inside the debounce window is dropped.
     /// </summary>
     public abstract class ToggleBase : LoggingRoot
     {
