@@ -356,9 +356,12 @@ namespace Minonia.Transport.TCP
             {
                 if (this.IsConnected)
                 {
-                    this.transport.Shutdown(SocketShutdown.Both);
-                    this.transport.Close();
+                    // Taken out before the shutdown ends the pending receive, so that receive
+                    // does not report this deliberate disconnect as HostShutdown.
+                    Socket socket = this.transport;
                     this.transport = null;
+                    socket.Shutdown(SocketShutdown.Both);
+                    socket.Close();
 
                     if (!this.forceShutdown)
                         this.OnConnectionStateChanged(new ConnectionStateChangedEventArgs(false, ConnectionState.Disconnected, ""));
@@ -460,7 +463,7 @@ namespace Minonia.Transport.TCP
                 StateObject so = (StateObject)e.UserToken;
 
                 // Zero bytes means the peer closed the connection. Both that and a socket error
-                // end the connection with HostShutdown.
+                // end the connection with HostShutdown, unless Disconnect already took the socket.
                 if (e.SocketError == SocketError.Success && e.BytesTransferred > 0)
                 {
                     Interlocked.Add(ref this.totalBytesIn, e.BytesTransferred);
@@ -472,7 +475,8 @@ namespace Minonia.Transport.TCP
                 }
                 else
                 {
-                    this.ForceShutdown(ConnectionState.HostShutdown);
+                    if (so.socket == this.transport)
+                        this.ForceShutdown(ConnectionState.HostShutdown);
                     return;
                 }
 
