@@ -57,5 +57,48 @@ namespace Minonia.Tests
             Assert.Equal(new byte[] { 0, 4, 0, 1, 2, 1 }, notification.Parameters.EventData.EventParameters);
             Assert.Equal(10001u, notification.Parameters.EventData.Event.EmitterONo.Value);
         }
+
+        [Fact]
+        public void DatatypesDecodeOverEarlierContentsAndKeepTheirOwnRules()
+        {
+            var int8 = new OcaInt8();
+            int8.Decode(new byte[] { 0xFE }, 0);
+            Assert.Equal(-2, int8.Value);
+            Assert.Equal(new byte[] { 0xFB }, new OcaInt8(-5).Encode());
+
+            var bits = new OcaBitstring();
+            Assert.Equal(bits.Encode().Length, bits.EncodedSize);
+            bits.Decode(new byte[] { 0, 13, 0xAB, 0xC0 }, 0);
+            Assert.Equal(13, bits.NrBits.Value);
+            Assert.Equal(new byte[] { 0, 13, 0xAB, 0xC0 }, bits.Encode());
+
+            var text = new OcaString("old");
+            text.Decode(new byte[] { 0, 0 }, 0);
+            Assert.Equal(("", 2), (text.Value, text.EncodedSize));
+
+            var values = new OcaValueList<OcaUInt16>();
+            values.Items.Add(new OcaUInt16(7));
+            values.Decode(new byte[] { 0, 0 }, 0);
+            Assert.Empty(values.Items);
+            Assert.Equal(new byte[] { 0, 0 }, new OcaMap<OcaUInt16, OcaONo>().Encode());
+
+            Assert.True(new OcaClassIdentification("1.1.1.5", 2) == new OcaClassIdentification("1.1.1.5", 2));
+            Assert.False(null == new OcaClassID("1.1"));
+            var classId = new OcaClassID(new ushort[] { 1, 0x8001 });
+            Assert.True(classId.IsProprietary);
+            classId.Set(new ushort[] { 1, 2 });
+            Assert.False(classId.IsProprietary);
+            classId.Decode(new byte[] { 0, 0 }, 0);
+            Assert.Null(classId.Fields);
+            var identification = new OcaClassIdentification("1.1.1.1.10", 2);
+            identification.Decode(new OcaClassIdentification("1.2", 3).Encode(), 0);
+            Assert.Equal(("{1.2}", 3), (identification.ClassID.ToString(), identification.ClassVersion.Value));
+
+            Assert.Equal(new byte[] { 0x3B, 0, 1, 0, 0, 0, 11, 4, 0, 1, 0, 0 }, new Ocp1KeepAlive().Encode());
+            var keepAlive = new Ocp1KeepAlive(1, false);
+            keepAlive.Encode();
+            keepAlive.Decode(new byte[] { 0, 0, 3, 0xE8 }, 0);
+            Assert.Equal(new byte[] { 0x3B, 0, 1, 0, 0, 0, 13, 4, 0, 1, 0, 0, 3, 0xE8 }, keepAlive.Encode());
+        }
     }
 }

@@ -21,6 +21,7 @@ namespace Minonia.AES70.Ocp1
 
         public Ocp1KeepAlive()
         {
+            this.isDirty = true;
             Init();
         }
 
@@ -79,7 +80,7 @@ namespace Minonia.AES70.Ocp1
 
                 // isDirty is set only on a real change, so an unchanged value keeps the cached
                 // buffer.
-                if (heartbeat != (newtime.Value) * 1000)
+                if (heartbeat != (newtime.Value) * 1000 || isMilliseconds)
                 {
                     this.heartbeat = (newtime.Value) * 1000;
                     this.isDirty = true;
@@ -91,7 +92,7 @@ namespace Minonia.AES70.Ocp1
             {
                 var newtime = new OcaUInt32();
                 newtime.Decode(data, startIndex);
-                if (heartbeat != newtime.Value)
+                if (heartbeat != newtime.Value || !isMilliseconds)
                 {
                     this.heartbeat = (int) newtime.Value;
                     this.isDirty |= true;
@@ -99,6 +100,8 @@ namespace Minonia.AES70.Ocp1
 
                 this.isMilliseconds = true;
             }
+            // The header's size follows the payload width.
+            header.MessageSize = 9 + EncodedSize;
 
         }
     }

@@ -18,12 +18,12 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public static bool LoadExternalClasses { get; set; }
 
         /// <summary>
-        /// Runs once, on first use of the factory. LoadExternalClasses has to be set before
-        /// anything touches this class, or add-on classes are never loaded.
+        /// Runs once, on the first creation of a class, so LoadExternalClasses can be set before
+        /// it.
         /// </summary>
-        static ControlClassFactory()
+        private static ConcurrentDictionary<int, Type> LoadControlClasses()
         {
-            controlClasses = new ConcurrentDictionary<int, Type>();
+            var controlClasses = new ConcurrentDictionary<int, Type>();
             // Only concrete OcaRoot subclasses that carry the control-class attribute qualify; the
             // attribute type has to match exactly, so subclasses of the attribute are not counted.
             List<Type> aesControlClasses = Assembly.GetExecutingAssembly().GetTypes().Where(t => t.IsClass && t.IsSubclassOf(typeof(OcaRoot)) && !t.IsAbstract && t.GetCustomAttributes().Any(atr => atr.GetType() == typeof(OcaControlClassAttribute))).ToList();
@@ -36,10 +36,9 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 
             foreach (Type c in aesControlClasses)
             {
-                // Reads the static field each class declares. A type without that field makes
-                // GetField return null and throws here, and every add-on type is passed in without
-                // any filtering.
-                object classIdentification = c.GetField(nameof(OcaRoot.ClassIdentification)).GetValue(new OcaClassIdentification());
+                // Reads the static field each class declares. An add-on type without that field
+                // is skipped.
+                object classIdentification = c.GetField(nameof(OcaRoot.ClassIdentification))?.GetValue(new OcaClassIdentification());
                 if (classIdentification == null)
                 {
                     continue;
@@ -48,6 +47,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
                 // keeps the first type seen and silently drops the rest.
                 controlClasses.TryAdd(classIdentification.GetHashCode(), c);
             }
+            return controlClasses;
         }
 
         private static List<Assembly> LoadExternalAssemblies()
@@ -80,23 +80,25 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             return assemblyTypes;
         }
 
-        private static ConcurrentDictionary<int, Type> controlClasses;
+        private static readonly Lazy<ConcurrentDictionary<int, Type>> controlClasses = new Lazy<ConcurrentDictionary<int, Type>>(LoadControlClasses);
 
         public static OcaRoot CreateControlClass(OcaClassIdentification classID, IOcpGateway gateway, OcaONo oNo)
         {
             // Unknown class identifications return null instead of throwing, so callers must check
             // the result.
-            if (!controlClasses.TryGetValue(classID.GetHashCode(), out var type))
+            if (!controlClasses.Value.TryGetValue(classID.GetHashCode(), out var type))
             {
                 return null;
             }
-            // The type needs a constructor taking (IOcpGateway, uint), or Activator throws.
-            return (OcaRoot)Activator.CreateInstance(type, gateway, oNo.Value);
+            // The type needs a constructor taking (IOcpGateway, uint), optionally followed by
+            // parameters with defaults (such as a change handler), or Activator throws.
+            return (OcaRoot)Activator.CreateInstance(type, BindingFlags.CreateInstance | BindingFlags.Public | BindingFlags.Instance | BindingFlags.OptionalParamBinding,
+                null, new object[] { gateway, oNo.Value }, null);
         }
 
         public static OcaRoot CreateManagerClass(OcaClassIdentification classID, IOcpGateway gateway)
         {
-            if (!controlClasses.TryGetValue(classID.GetHashCode(), out var type))
+            if (!controlClasses.Value.TryGetValue(classID.GetHashCode(), out var type))
             {
                 return null;
             }

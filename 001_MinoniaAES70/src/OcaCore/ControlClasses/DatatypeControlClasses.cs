@@ -232,7 +232,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			SettingChanged += handler;
 	}
 
-	public byte Setting
+	public sbyte Setting
 	{
 		get
 		{
@@ -240,7 +240,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		}
 	}
 
-	public byte MinSetting
+	public sbyte MinSetting
 	{
 		get
 		{
@@ -248,7 +248,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		}
 	}
 
-	public byte MaxSetting
+	public sbyte MaxSetting
 	{
 		get
 		{
@@ -260,14 +260,14 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 	/// The tuple carries the status alongside the cached setting, so callers can tell a stale value
 	/// from a fresh one.
 	/// </summary>
-	public async Task<(Minonia.AES70.Ocp1.OcaStatus status, byte Setting)> GetSetting()
+	public async Task<(Minonia.AES70.Ocp1.OcaStatus status, sbyte Setting)> GetSetting()
 	{
 		Minonia.AES70.Ocp1.OcaStatus response = await settingProp.GetValueAsync().ConfigureAwait(false);
 		LogResponse(response, settingProp.ToString(), "GetSetting");
 		return (response, Setting);
 	}
 
-	public async Task<(Minonia.AES70.Ocp1.OcaStatus status, byte Setting)> SetSetting(byte value)
+	public async Task<(Minonia.AES70.Ocp1.OcaStatus status, sbyte Setting)> SetSetting(sbyte value)
 	{
 		Minonia.AES70.Ocp1.OcaStatus response = await settingProp.SetValueAsync(new Minonia.AES70.OcaCore.ControlDatatypes.OcaInt8(value)).ConfigureAwait(false);
 		LogResponse(response, settingProp.ToString(), "SetSetting");
@@ -319,7 +319,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		Init(this, 5, 1, 1, 2);
 		// The arguments are definition level 5, property index 2, getter method 3 and no setter
 		// (0), which makes the value read-only from this side.
-		maxLenProp = new OcaPropertySync<Minonia.AES70.OcaCore.ControlDatatypes.OcaUInt16>(this, "Setting", 5, 2, 3, 0);
+		maxLenProp = new OcaPropertySync<Minonia.AES70.OcaCore.ControlDatatypes.OcaUInt16>(this, "MaxLen", 5, 2, 3, 0);
 		if (handler != null)
 			SettingChanged += handler;
 	}

@@ -80,9 +80,9 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         
         protected override void Init(OcaRoot parent, ushort defLevel, ushort propertyIndex = 1, ushort getterMethodIndex = 1, ushort setterMethodIndex = 2)
         {
-            // This override creates settingProp instead of nv, so the base Init body does not run
-            // for value actuators.
-            settingProp = new OcaValuePropertySync<T>(parent, "Setting", defLevel, propertyIndex, getterMethodIndex, setterMethodIndex);
+            // settingProp also stands as nv, so the inherited IsInitialized, AssignValue and
+            // SettingChanged reach it.
+            nv = settingProp = new OcaValuePropertySync<T>(parent, "Setting", defLevel, propertyIndex, getterMethodIndex, setterMethodIndex);
         }
         
         /// <summary>

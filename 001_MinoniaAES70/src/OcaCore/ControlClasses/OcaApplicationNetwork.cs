@@ -355,7 +355,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			var p = new Ocp1OutboundParameters(1);
 			p.ParameterList.Add(new OcaEnumItem((byte)command));
 			
-			OcaStatus response = await ownerProp.ExecuteCommand(this.controlMethodID).ConfigureAwait(false);
+			OcaStatus response = await ownerProp.ExecuteCommand(this.controlMethodID, p).ConfigureAwait(false);
 			LogResponse(response, "", nameof(Control));
 			
 			return response;

@@ -52,9 +52,9 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		private OcaMethodID getSignalPathsRecursiveMethodID = new OcaMethodID(DefLevel, 10);
 		private OcaMethodID addSignalPathMethodID = new OcaMethodID(DefLevel, 7);
 		private OcaMethodID deleteSignalPathMethodID = new OcaMethodID(DefLevel, 8);
-		private OcaMethodID applyParamSetMethodID = new OcaMethodID(DefLevel, 13);
-		private OcaMethodID getCurrentParamSetDataMethodID = new OcaMethodID(DefLevel, 14);
-		private OcaMethodID storeCurrentParamSetDataMethodID = new OcaMethodID(DefLevel, 15);
+		private OcaMethodID applyParamSetMethodID = new OcaMethodID(DefLevel, 12);
+		private OcaMethodID getCurrentParamSetDataMethodID = new OcaMethodID(DefLevel, 13);
+		private OcaMethodID storeCurrentParamSetDataMethodID = new OcaMethodID(DefLevel, 14);
 		private OcaMethodID findObjectsByRoleMethodID = new OcaMethodID(DefLevel, 17);
 		private OcaMethodID findObjectsByRoleRecursiveMethodID = new OcaMethodID(DefLevel, 18);
 		private OcaMethodID findObjectsByLabelRecursiveMethodID = new OcaMethodID(DefLevel, 19);
@@ -434,7 +434,6 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			// The identifier tells the device where to store the data. The call returns only a
 			// status.
 			var response = await mostRecentParamSetIdentifierProp.ExecuteCommand(storeCurrentParamSetDataMethodID, p).ConfigureAwait(false);
-			LogResponse(response, $"", nameof(StoreCurrentParamSetData));
 			LogResponse(response, $"", nameof(StoreCurrentParamSetData));
 			return response;
 		}

@@ -66,25 +66,25 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// See OcaValueSensor.Reading.
         /// </summary>
-        public Byte Reading
+        public SByte Reading
             => readingProp.CurrentValue.Value;
 
         /// <summary>
         /// See OcaValueSensor.MinReading.
         /// </summary>
-        public Byte MinReading
+        public SByte MinReading
             => readingProp.MinValue.Value;
 
         /// <summary>
         /// See OcaValueSensor.MaxReading.
         /// </summary>
-        public Byte MaxReading
+        public SByte MaxReading
             => readingProp.MaxValue.Value;
 
         /// <summary>
         /// See OcaValueSensor.GetReading.
         /// </summary>
-        public async Task<(OcaStatus status, Byte value)
+        public async Task<(OcaStatus status, SByte value)
             > GetReading()
         {
             // ConfigureAwait(false) lets the rest of the method resume on any thread, so nothing

@@ -34,7 +34,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             availabilityProp            = new OcaPropertySync<OcaEnumItem>(this, nameof(Availability)   , 3, 1, 1, 2);
             timeSourceONoProp           = new OcaPropertySync<OcaONo>     (this, nameof(TimeSourceONo)  , 3, 2, 0, 0);
             offsetProp                  = new OcaPropertySync<OcaTimePTP> (this, nameof(Offset)         , 3, 3, 5, 6);
-            currentRateProp             = new OcaPropertySync<OcaMediaClockRate>(this, nameof(CurrentRate)    , 4, 3, 4, 0);
+            currentRateProp             = new OcaPropertySync<OcaMediaClockRate>(this, nameof(CurrentRate)    , 3, 4, 3, 4);
             supportedRatesProp          = new OcaPropertySync<OcaMap<OcaONo, OcaList<OcaMediaClockRate>>>(this, nameof(SupportedRates) , 3, 5, 7, 0);
         }
 
@@ -147,7 +147,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             var p = new Ocp1OutboundParameters(2);
             p.ParameterList.Add(rate);
             p.ParameterList.Add(timeSourceONo);
-            var response = await availabilityProp.SetValueAsync(p).ConfigureAwait(false);
+            var response = await currentRateProp.SetValueAsync(p).ConfigureAwait(false);
             LogResponse(response, "", nameof(SetCurrentRate));
             return response;
         }

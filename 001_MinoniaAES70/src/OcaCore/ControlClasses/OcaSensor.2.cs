@@ -160,8 +160,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		where T : OcaValueTypeBase
 	{
 		/// <summary>
-		/// Hides the base field: the base readingProp stays null here, so base-class members that
-		/// read it (IsInitialized) see null on value sensors.
+		/// Hides the base field; Init sets both, so base-class members (IsInitialized) see it too.
 		/// </summary>
 		protected new OcaValuePropertySync<T> readingProp;
 
@@ -170,12 +169,12 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		}
 
 		/// <summary>
-		/// Overrides rather than extends, so only the derived field is assigned.
+		/// Overrides rather than extends, and assigns the base field as well.
 		/// </summary>
 		protected override void Init(OcaRoot parent,
 			ushort defLevel, ushort propertyIndex = 1, ushort getterMethodIndex = 1)
 		{
-			readingProp = new OcaValuePropertySync<T>(
+			base.readingProp = readingProp = new OcaValuePropertySync<T>(
 				parent, "Reading", defLevel, propertyIndex, getterMethodIndex);
 		}
 

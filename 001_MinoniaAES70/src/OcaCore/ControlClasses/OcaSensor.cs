@@ -116,8 +116,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public async Task<(OcaStatus, ushort)> GetNrBits()
         {
             var response = await readingProp.ExecuteCommand<OcaUInt16>(getNtBitsMthdId).ConfigureAwait(false);
-            // The log shows the cached bit count, not the value in the reply.
-            LogResponse(response.Item1, $"[NrBits:{NrBits}]", nameof(GetNrBits));
+            LogResponse(response.Item1, $"[NrBits:{response.Item2.Value}]", nameof(GetNrBits));
             return (response.Item1, response.Item2.Value);
         }
 

@@ -63,7 +63,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             // The maximum length is tracked as a separate synchronized property next to the
             // reading, so it has its own cached value and change event.
             maxLenProp = new OcaPropertySync<OcaUInt16>(
-                this, "Reading", DefLevel, 2, 2, 3);
+                this, "MaxLen", DefLevel, 2, 2, 3);
             // A null handler is skipped, so a caller can omit it without adding an empty
             // subscription.
             if (handler != null)

@@ -276,9 +276,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public async Task<OcaStatus> AddSubscription(OcaEvent ocaEvent, OcaMethod ocaMethod, OcaBlob subscriberContext,
             OcaNotificationDeliveryMode mode, OcaNetworkAddress networkAddress)
         {
-            // Marked subscribed before validation and before the device answers, so an
-            // InvalidRequest on context length or a device error still leaves the event flagged
-            // true.
+            // Marked subscribed before validation and before the device answers; an InvalidRequest
+            // on context length or a device error clears the flag again.
             ulong key = Utilities.GetEventKey(ocaEvent);
             if (eventSubscribers.ContainsKey(key)) eventSubscribers[key] = true;
             else eventSubscribers.Add(key, true);
@@ -290,12 +289,13 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 
             // The context must fit the device limit; with an empty context of size zero this
             // always passes.
-            if (subscriberContext.DataSize.Value > MaxSubscriberContextLength) return OcaStatus.InvalidRequest;
+            if (subscriberContext.DataSize.Value > MaxSubscriberContextLength) { eventSubscribers[key] = false; return OcaStatus.InvalidRequest; }
             p.ParameterList.Add(subscriberContext);
             p.ParameterList.Add(new OcaUInt8((byte) mode));
             p.ParameterList.Add(networkAddress.Value);
 
             var response = await stateProp.ExecuteCommand(addSubscriptionMethodID, p).ConfigureAwait(false);
+            if (response != OcaStatus.OK) eventSubscribers[key] = false;
             LogResponse(response, $"[EventID{ocaEvent}, Method:{ocaMethod}]");
             return response;
         }
@@ -388,9 +388,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             p.ParameterList.Add(propertyID);
             p.ParameterList.Add(ocaMethod);
 
-            // The subscription is flagged before this check, so a too-long context leaves the key
-            // true and a retry throws.
-            if (subscriberContext.DataSize.Value > MaxSubscriberContextLength) return OcaStatus.InvalidRequest;
+            // The subscription is flagged before this check, so a too-long context clears it again.
+            if (subscriberContext.DataSize.Value > MaxSubscriberContextLength) { propSubscribers[key] = false; return OcaStatus.InvalidRequest; }
             p.ParameterList.Add(subscriberContext);
 
             // Delivery mode goes on the wire as a single byte.
@@ -398,6 +397,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             p.ParameterList.Add(networkAddress.Value);
 
             var response = await stateProp.ExecuteCommand(addPropertyChangeSubscriptionMethodID, p).ConfigureAwait(false);
+            if (response != OcaStatus.OK) propSubscribers[key] = false;
             LogResponse(response, $"[ONo:{oNo.Value}, PropID:{propertyID}]");
             return response;
         }

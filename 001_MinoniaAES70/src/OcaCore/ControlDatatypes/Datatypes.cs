@@ -217,6 +217,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
 
             // A single field with bit 15 set marks the whole ID proprietary; e.g. 32769 (0x8001)
             // has it set, but 32767 (0x7FFF) does not.
+            this.IsProprietary = false;
             for (int i = 0; i < this.Fields.Length; i++)
             {
                 if ((this.Fields[i].Value & ProprietaryMask) != 0)
@@ -358,6 +359,12 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
 
                 // Store the decoded values
                 this.Fields = tmpFields.ToArray();
+                GetProprietary();
+            }
+            else
+            {
+                this.Fields = null;
+                this.IsProprietary = false;
             }
         }
         #endregion
@@ -427,7 +434,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             if ((object)a == (object)b)
                 return true;
 
-            return a.Equals(b);
+            return (object)a != null && a.Equals(b);
         }
 
         /// <summary>
@@ -566,10 +573,11 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
         /// <param name="startIndex">WhereInTheDataBuffer to start extracting the data.</param>
         public override void Decode(byte[] data, int startIndex)
         {
-            // Sanity Check
-            if (startIndex + EncodedSize > data.Length)
+            // Sanity Check: the smallest identification (no fields), not the size held before
+            int minimumSize = new OcaClassIdentification().EncodedSize;
+            if (startIndex + minimumSize > data.Length)
             {
-                string message = String.Format("Data array is too small to read a {0}-byte value at offset {1}.", EncodedSize, startIndex);
+                string message = String.Format("Data array is too small to read a {0}-byte value at offset {1}.", minimumSize, startIndex);
                 throw new ArgumentOutOfRangeException("startIndex", message);
             }
 
@@ -615,7 +623,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             if (objSrc == (OcaClassIdentification)null)
                 return false;
 
-            if ((object)objSrc.ClassVersion != (object)this.ClassVersion)   return false;
+            if (objSrc.ClassVersion.Value != this.ClassVersion.Value)   return false;
             // OcaClassID's != compares the IDs field by field.
             if (objSrc.ClassID != this.ClassID)             return false;
 
@@ -633,7 +641,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             if ((object)a == (object)b)
                 return true;
 
-            return a.Equals(b);
+            return (object)a != null && a.Equals(b);
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
         private byte[] bitstring;
 
         public OcaUInt16 NrBits { get; private set; }
-        public override int EncodedSize => Bitstring == null ? 0 : NrBits.EncodedSize + Bitstring.Length;
+        public override int EncodedSize => Bitstring == null ? NrBits.EncodedSize : NrBits.EncodedSize + Bitstring.Length;
 
         public byte[] Bitstring
         {
@@ -57,7 +57,8 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             // Checked before the copy so that a truncated buffer raises ArgumentException.
             if (offset < 0 || offset > data.Length || nrBytes > data.Length - offset)
                 throw new ArgumentException("Buffer is shorter than the encoded bit string length.", nameof(data));
-            Bitstring = Utilities.Codec.ToByteArray(data, offset, nrBytes);
+            // The field is set, not Bitstring, whose setter would round NrBits up to whole bytes.
+            bitstring = Utilities.Codec.ToByteArray(data, offset, nrBytes);
         }
 
         public override string ToString()

@@ -52,8 +52,8 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
         {
             DataSize = new OcaUInt16();
             DataSize.Decode(data, startIndex);
-            // A zero size reads no payload and leaves Data unassigned.
-            if (DataSize.Value == 0) return;
+            // A zero size reads no payload and leaves Data empty.
+            if (DataSize.Value == 0) { Data = null; return; }
             var offset = startIndex + DataSize.EncodedSize;
             // Bounds are checked before the copy so that a truncated buffer raises
             // ArgumentException.

@@ -5,12 +5,12 @@ using Minonia.Utilities;
 namespace Minonia.AES70.OcaCore.ControlDatatypes
 {
     /// <summary>
-    /// An 8-bit value held as an unsigned Byte, so it ranges from 0 to 255.
+    /// A signed 8-bit value, from -128 to 127.
     /// </summary>
     public class OcaInt8 : OcaValueTypeBase
     {
         //--- Attributes ---//
-        public Byte Value { get; set; }
+        public SByte Value { get; set; }
         public override int EncodedSize { get { return 1; } }
 
         //------ Constructors ------//
@@ -23,15 +23,15 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
         /// Constructor
         /// </summary>
         /// <param name="value"></param>
-        public OcaInt8(Byte value) { this.Value = value; }
+        public OcaInt8(SByte value) { this.Value = value; }
 
         //------ Methods ------//
-        public override byte[] Encode() => Codec.GetBytes(this.Value);
+        public override byte[] Encode() => Codec.GetBytes((byte)this.Value);
 
         public override void Decode(byte[] data, int startIndex)
         {
             // A single byte has no byte order, so no endianness flag is needed.
-            this.Value = Codec.ToByte(data, startIndex);
+            this.Value = (sbyte)Codec.ToByte(data, startIndex);
         }
 
         public override string ToString()

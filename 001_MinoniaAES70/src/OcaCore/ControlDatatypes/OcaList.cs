@@ -64,12 +64,10 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             count.Decode(data, idx);
             idx += count.EncodedSize;
 
-            // A zero count returns before Clear, so items already in the list are kept rather than
-            // emptied.
+            this.Items.Clear();
             if (count.Value == 0)
                 return;
 
-            this.Items.Clear();
             for (int i = 0; i < count.Value; i++)
             {
                 T item = (T)Activator.CreateInstance(typeof(T));

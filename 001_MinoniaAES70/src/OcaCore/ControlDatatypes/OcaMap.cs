@@ -39,9 +39,8 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
         }
         public override byte[] Encode()
         {
-            // An empty map is refused on encode, so a zero-entry map can only be read, never
-            // written.
-            if (Count.Value == 0) throw new ArgumentNullException("Items", "cannot be null or empty.");
+            // An empty map encodes as a zero count; only a missing Items is refused.
+            if (Items == null) throw new ArgumentNullException("Items", "cannot be null.");
             var data = new List<byte>();
             data.AddRange(Count.Encode());
             foreach (var key in Items.Keys)
@@ -57,10 +56,8 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             var count = new OcaUInt16();
             count.Decode(data, index);
             index += count.EncodedSize;
-            // A zero count returns early without clearing Items, so entries from an earlier decode
-            // or from the caller stay in place.
-            if (count.Value == 0) return;
             Items.Clear();
+            if (count.Value == 0) return;
             for (int i = 0; i < count.Value; i++)
             {
                 // K and V need public parameterless constructors for Activator.CreateInstance;

@@ -237,11 +237,12 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
         /// <param name="startIndex"></param>
         public override void Decode(byte[] data, int startIndex)
         {
-            // The length check uses the sizes of the values held before decoding, not the sizes in
-            // the incoming data.
-            if (startIndex + this.EncodedSize > data.Length)
+            // The length check uses the size of an empty descriptor, not that of the values held
+            // before decoding.
+            int minimumSize = new OcaNetworkSystemInterfaceDescriptor().EncodedSize;
+            if (startIndex + minimumSize > data.Length)
             {
-                string msg = string.Format("Data array is too small to read a {0}-byte value at offset {1}.", this.EncodedSize, startIndex);
+                string msg = string.Format("Data array is too small to read a {0}-byte value at offset {1}.", minimumSize, startIndex);
                 throw new ArgumentOutOfRangeException("startIndex", msg);
             }
 

@@ -43,11 +43,12 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
 
         public override void Decode(byte[] data, int startIndex)
         {
-            // The check sums the current port sizes, which include name lengths from the previous
+            // The check uses the size of an empty path, not the name lengths of the previous
             // contents.
-            if (startIndex + EncodedSize > data.Length)
+            var minimumSize = new OcaSignalPath().EncodedSize;
+            if (startIndex + minimumSize > data.Length)
             {
-                var msg = $"Data array is too small to read a {EncodedSize}-byte value at offset {startIndex}.";
+                var msg = $"Data array is too small to read a {minimumSize}-byte value at offset {startIndex}.";
                 throw new System.ArgumentOutOfRangeException("startIndex", msg);
             }
             var index = startIndex;

@@ -51,9 +51,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
         {
             Len = new OcaUInt16();
             Len.Decode(data, startIndex);
-            // A zero length returns before assigning, so Value keeps whatever it held before this
-            // call.
-            if (Len.Value == 0) return;
+            if (Len.Value == 0) { Value = string.Empty; return; }
             Value = Codec.ToString(data, startIndex + Len.EncodedSize, Len.Value);
         }
 

@@ -5,8 +5,8 @@ using System.Linq;
 namespace Minonia.AES70.OcaCore.ControlDatatypes
 {
     /// <summary>
-    /// List of value types encoded as a 16-bit item count followed by the items in order. Unlike
-    /// OcaMap, an empty list encodes as just the two count bytes.
+    /// List of value types encoded as a 16-bit item count followed by the items in order. An empty
+    /// list encodes as just the two count bytes.
     /// </summary>
     public class OcaValueList<T> : OcaValueTypeBase where T : OcaValueTypeBase
     {
@@ -52,10 +52,8 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             var count = new OcaUInt16();
             count.Decode(data, index);
             index += count.EncodedSize;
-            // A zero count leaves Items untouched rather than clearing it, so stale items survive
-            // decoding an empty list.
-            if (count.Value == 0) return;
             Items.Clear();
+            if (count.Value == 0) return;
             for(int i = 0; i < count.Value; i++)
             {
                 // T must be constructible without arguments; each item sizes itself after decoding
