@@ -180,8 +180,8 @@ namespace Minonia.AES70.Ocp1
 
                 if ((!waitingForStream) && (rxBuffer.Count < OCP1_MINIMUM_SIZE))
                 {
-                    LogWarning(string.Format("OCP.1 Error: Incomplete message received from {0}, message has been discarded", e.RemoteEndPoint));
-                    rxBuffer.Clear();
+                    // The start of a message that TCP has split: kept until the rest arrives.
+                    waitingForStream = true;
                     return;
                 }
 
@@ -337,6 +337,8 @@ namespace Minonia.AES70.Ocp1
                             }
 
                             index += notificationSize;
+
+                            OnNotificationReceived(new Ocp1NtfEventArgs(ntf));
                         }
                         #endregion
                         break;

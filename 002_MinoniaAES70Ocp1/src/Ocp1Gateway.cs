@@ -102,6 +102,10 @@ namespace Minonia.AES70.Ocp1
         private bool isInitialized = false;
         private bool waitingForAnswer = false;
         private int lostMsgCounter = 0;
+        /// <summary>
+        /// Handle of the last command sent that awaits its answer.
+        /// </summary>
+        private uint sentHandle;
         private NetworkInterface networkAdapter;
         /// <summary>
         /// 0 means no handle has been issued since the last cleanup.
@@ -541,7 +545,9 @@ namespace Minonia.AES70.Ocp1
             {
                 rxBuffer.Clear();
             }
-            // Requests still waiting for an answer are dropped from the map here.
+            // Requests still waiting for an answer are cancelled, so their callers do not wait
+            // forever, and dropped from the map.
+            foreach (var request in outstandingRequests.Values) request.TrySetCanceled();
             outstandingRequests.Clear();
         }
 
@@ -633,6 +639,7 @@ namespace Minonia.AES70.Ocp1
 
         public void SendCommandNRAsync(OcaONo targetONo, OcaMethodID methodID, Ocp1OutboundParameters parameters)
         {
+            if (!isConnected) throw new InvalidOperationException("OCP.1 Gateway is not connected");
             EnqueueMessage(EncodeCommand(OcpMessageType.CommandNR, targetONo, methodID, parameters, null), false);
         }
 
@@ -641,6 +648,7 @@ namespace Minonia.AES70.Ocp1
         {
             // RunContinuationsAsynchronously keeps the awaiting caller's code from running inline
             // inside DecodeResponse when SetResult is called on the receive path.
+            if (!isConnected) throw new InvalidOperationException("OCP.1 Gateway is not connected");
             var taskCompletionSource = new TaskCompletionSource<Ocp1Response>(TaskCreationOptions.RunContinuationsAsynchronously);
             EnqueueMessage(EncodeCommand(OcpMessageType.Command, targetONo, methodID, parameters, taskCompletionSource), false);
             return await taskCompletionSource.Task;
@@ -818,6 +826,8 @@ namespace Minonia.AES70.Ocp1
             if (!fast)
             {
                 waitingForAnswer = true;
+                // The handle follows the 10-byte header and the 4-byte command size.
+                sentHandle = Codec.ToUInt32(message, 14);
                 if (!waitingForAnswerTimer.Enabled) waitingForAnswerTimer.Start();
             }
 
@@ -860,6 +870,8 @@ namespace Minonia.AES70.Ocp1
                     string.Format(
                         "OCP.1 Error: Device at {0}:{1} timed out waiting for an answer - the last message has been discarded!",
                         IPAddress, Port));
+                // The caller awaiting the discarded command is cancelled rather than left waiting.
+                if (outstandingRequests.TryRemove(sentHandle, out var abandoned)) abandoned.TrySetCanceled();
 
                 DequeueNextMessage();
             }
@@ -1109,8 +1121,13 @@ namespace Minonia.AES70.Ocp1
                 // decode each response
                 for (int j = 0; j < msgCount.Value; j++)
                 {
+                    // each response from its own bytes (its parameters run to the end of what it
+                    // is given), then move past it
+                    var rspSize = new OcaUInt32();
+                    rspSize.Decode(so.Message, i);
                     var rsp = new Ocp1Response();
-                    rsp.Decode(so.Message, i);
+                    rsp.Decode(so.Message.Skip(i).Take((int)rspSize.Value).ToArray(), 0);
+                    i += (int)rspSize.Value;
 
                     TaskCompletionSource<Ocp1Response> taskCompletionSource = null;
                     if (outstandingRequests.TryRemove(rsp.Handle.Value, out taskCompletionSource))

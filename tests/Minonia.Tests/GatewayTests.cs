@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Minonia.AES70.OcaCore.ControlClasses;
 using Minonia.AES70.OcaCore.ControlDatatypes;
 using Minonia.AES70.Ocp1;
+using Minonia.Transport.TCP;
 using MixerStandIn;
 using Xunit;
 
@@ -147,6 +148,92 @@ namespace Minonia.Tests
 
             Assert.Equal((10001u, (byte)7), received.Next());
             Assert.Equal((10002u, (byte)9), received.Next());
+        }
+
+        /// <summary>A gateway connected to a raw peer on 127.0.0.1 that answers only what the test writes.</summary>
+        private static (Ocp1Gateway, TcpClient) ConnectToRawPeer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var gateway = new Ocp1Gateway(TransportTests.Loopback(), "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            var states = new Inbox<OcpConnectionState>();
+            gateway.ConnectionStateChanged += (s, e) => states.Add(e.State);
+            gateway.Connect();
+            var peer = listener.AcceptTcpClient();
+            listener.Stop();
+            states.Next(s => s == OcpConnectionState.Connected);
+            return (gateway, peer);
+        }
+
+        private static byte[] Message(OcpMessageType type, params OcaDatatypesBase[] items)
+        {
+            var body = items.SelectMany(i => i.Encode()).ToList();
+            var header = new Ocp1Header { ProtocolVersion = 1, MessageSize = Ocp1Header.OCP1_HEADER_SIZE + body.Count, MessageType = type, MessageCount = (ushort)items.Length };
+            return header.Encode().Concat(body).ToArray();
+        }
+
+        [Fact]
+        public async Task GatewayMatchesEachResponseOfOneMessage()
+        {
+            var (gateway, peer) = ConnectToRawPeer();
+            using (gateway)
+            using (peer)
+            {
+                var first = gateway.SendCommandAsync(new OcaONo(1), new OcaMethodID(3, 4), new Ocp1OutboundParameters(0));
+                var second = gateway.SendCommandAsync(new OcaONo(1), new OcaMethodID(3, 4), new Ocp1OutboundParameters(0));
+                // Handles count from 1 on a new connection; both answers come in one message.
+                var responses = new[] { 1u, 2u }.Select(h => new Ocp1Response(new OcaUInt32(), new OcaUInt32(h), OcaStatus.OK, new Ocp1Parameters(new OcaUInt8(1), new byte[] { (byte)h })))
+                    .Select(r => { r.ResponseSize.Value = (uint)r.EncodedSize; return r; }).ToArray();
+                peer.GetStream().Write(Message(OcpMessageType.Response, responses));
+
+                Assert.True(Task.WaitAll(new Task[] { first, second }, 3000));
+                Assert.Equal((byte)2, (await second).Parameters.Parameters[0]);
+            }
+        }
+
+        [Fact]
+        public async Task GatewayEndsACommandOnNoConnectionOnAnswerTimeoutAndOnDisconnect()
+        {
+            using var unconnected = new Ocp1Gateway(TransportTests.Loopback(), "127.0.0.1", TransportTests.FreePort());
+            await Assert.ThrowsAsync<InvalidOperationException>(() => unconnected.SendCommandAsync(new OcaONo(1), new OcaMethodID(3, 4), new Ocp1OutboundParameters(0)));
+
+            var (gateway, peer) = ConnectToRawPeer();
+            using (gateway)
+            using (peer)
+            {
+                // The peer never answers: the 5 s answer timeout gives the command up.
+                var unanswered = gateway.SendCommandAsync(new OcaONo(1), new OcaMethodID(3, 4), new Ocp1OutboundParameters(0));
+                Assert.True(Task.WhenAny(unanswered, Task.Delay(8000)).Result == unanswered);
+                Assert.True(unanswered.IsCanceled && gateway.IsConnected);
+
+                var pending = gateway.SendCommandAsync(new OcaONo(1), new OcaMethodID(3, 4), new Ocp1OutboundParameters(0));
+                gateway.Disconnect();
+                Assert.True(Task.WhenAny(pending, Task.Delay(2000)).Result == pending);
+                Assert.True(pending.IsCanceled);
+            }
+        }
+
+        [Fact]
+        public void Ocp1ServerClientJoinsAMessageSplitAcrossReadsAndRaisesItsNotifications()
+        {
+            var client = new Ocp1Client(null, new IPEndPoint(IPAddress.Loopback, 5000), 1);
+            var received = new Inbox<string>();
+            client.CommandReceived += (s, e) => received.Add("command " + e.Command.TargetONo.Value);
+            client.NotificationReceived += (s, e) => received.Add("notification " + e.Notification.TargetONo.Value);
+
+            var command = new Ocp1Command(new OcaUInt32(), new OcaUInt32(1), new OcaONo(10001), new OcaMethodID(4, 2), new Ocp1Parameters(new OcaUInt8(0), new byte[0]));
+            command.CommandSize.Value = (uint)command.EncodedSize;
+            var notification = new Ocp1Notification(new OcaUInt32(), new OcaONo(10002), new OcaMethodID(3, 1),
+                new Ocp1NtfParams(new OcaUInt8(2), new OcaBlob(), new Ocp1EventData(new OcaEvent(new OcaONo(10002), new OcaEventID(1, 1)), new byte[] { 1 })));
+            notification.NotificationSize.Value = (uint)notification.EncodedSize;
+            var stream = Message(OcpMessageType.Command, command).Concat(Message(OcpMessageType.Notification, notification)).ToArray();
+            int split = Message(OcpMessageType.Command, command).Length + 5;
+
+            client.ProcessIncomingMessage(new TcpPayloadEventArgs(null, stream.Take(split).ToArray(), 1));
+            client.ProcessIncomingMessage(new TcpPayloadEventArgs(null, stream.Skip(split).ToArray(), 1));
+
+            Assert.Equal("command 10001", received.Next());
+            Assert.Equal("notification 10002", received.Next());
         }
 
         [Fact]
