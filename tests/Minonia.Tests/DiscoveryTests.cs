@@ -151,7 +151,11 @@ namespace Minonia.Tests
             public readonly Inbox<string> Received = new Inbox<string>();
             public void DataSentCallback(object sender, UdpDataTransferEventArgs e) { }
             public void DataReceivedCallback(object sender, UdpDataTransferEventArgs e)
-                => Received.Add(e.RemoteEP.Address + " " + Encoding.ASCII.GetString(e.Buffer, 0, e.BytesTransferred));
+            {
+                Received.Add(e.RemoteEP.Address + " " + Encoding.ASCII.GetString(e.Buffer, 0, e.BytesTransferred));
+                // A handler that fails must not stop the transport from receiving.
+                throw new InvalidOperationException("observer failed");
+            }
             public void NetworkStateChangedCallback(object sender, NetworkStateChangedEventArgs e) { }
         }
 

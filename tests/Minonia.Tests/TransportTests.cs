@@ -78,9 +78,43 @@ namespace Minonia.Tests
             while (received.Length < tokens.Count * 9) received.Append(serverObserver.Events.Next(e => e.StartsWith("data:")).Substring(5));
             Assert.Equal(string.Concat(tokens), received.ToString());
 
+            // A second send made while a large one is still going out arrives after it.
+            server.SendAsync(serverObserver.SessionId, new byte[16 << 20]);
+            server.SendAsync(serverObserver.SessionId, Encoding.ASCII.GetBytes("tail"));
+            int total = 0;
+            string last = "";
+            while (total < (16 << 20) + 4) total += (last = clientObserver.Events.Next(e => e.StartsWith("data:")).Substring(5)).Length;
+            Assert.EndsWith("tail", last);
+
             client.Disconnect();
             clientObserver.Events.Next(e => e == "state:Disconnected");
             serverObserver.Events.Next(e => e == "disconnected");
+        }
+
+        [Fact]
+        public void UdpClientReportsASendThatFailsOnce()
+        {
+            using var client = new Minonia.Transport.UDP.UdpClient(new IPEndPoint(IPAddress.Loopback, 0), FreePort());
+            var results = new System.Collections.Generic.List<TransportResult>();
+            client.DataSent += (s, e) => results.Add(e.Result);
+            // Larger than a UDP datagram can be, so the socket refuses it.
+            client.SendTo(new IPEndPoint(IPAddress.Loopback, FreePort()), new byte[70000]);
+            Assert.Equal(new[] { TransportResult.SocketSendError }, results);
+        }
+
+        [Fact]
+        public void APortInUseLeavesTheServerInactiveAndTheClientNotReachable()
+        {
+            using var server = StartServer(new ServerObserver(), out int port);
+            using var second = new TcpServer(new IPEndPoint(IPAddress.Loopback, port));
+            second.Start();
+            Assert.False(second.Active);
+
+            var observer = new ClientObserver();
+            using var client = new TcpTransport(new IPEndPoint(IPAddress.Loopback, port));
+            client.RegisterObserver(observer);
+            client.Connect(new IPEndPoint(IPAddress.Loopback, port));
+            observer.Events.Next(e => e == "state:HostNotReachable");
         }
 
         [Fact]

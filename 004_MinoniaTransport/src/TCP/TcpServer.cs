@@ -296,6 +296,13 @@ namespace Minonia.Transport.TCP
             return Interlocked.Increment(ref this.lastSessionId);
         }
 
+        private SocketAsyncEventArgs CreateNewSocketAsyncEventArgsPoolItem()
+        {
+            SocketAsyncEventArgs eventArgs = new SocketAsyncEventArgs();
+            eventArgs.Completed += this.IO_Completed;
+            return eventArgs;
+        }
+
         /// <summary>
         /// Returns false when the server is stopped, the session is already closed, or the
         /// operation failed; in the failure case the session is closed, ClientDisconnected is
@@ -339,7 +346,7 @@ namespace Minonia.Transport.TCP
                 this.server = new Socket(this.serverEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 this.server.Bind(this.serverEndPoint);
                 // Up to 64 pending connections are queued by the OS before being accepted. Start
-                // failures are logged, not thrown.
+                // failures are logged, not thrown, and leave the server inactive (Active false).
                 this.server.Listen(64);
 
                 this.LogVerbose("TcpServer has started");
@@ -347,10 +354,14 @@ namespace Minonia.Transport.TCP
             catch (SocketException ex)
             {
                 this.LogException($"TcpServer failed to start with socket exception: {ex}");
+                this.server?.Close();
+                return;
             }
             catch (Exception ex)
             {
                 this.LogException(ex.ToString());
+                this.server?.Close();
+                return;
             }
             this.active = true;
             this.AcceptClients(this.acceptEventArgs);
@@ -411,6 +422,12 @@ namespace Minonia.Transport.TCP
         private void AcceptCallback(SocketAsyncEventArgs e)
         {
             if (!this.active) return;
+            // A failed accept, such as a peer resetting early, brings no socket: listen again.
+            if (e.SocketError != SocketError.Success)
+            {
+                this.AcceptClients(e);
+                return;
+            }
 
             if (this.activeSessions.Count < this.maxConnections)
             {
@@ -458,12 +475,16 @@ namespace Minonia.Transport.TCP
             {
                 try
                 {
-                    // DataSent reports e.Buffer, which is this same payload array.
-                    stateObject.txEventArgs.SetBuffer(payload, 0, payload.Length);
+                    // Each send has args of its own, so a send made before the last one completed
+                    // is not refused; the socket keeps them in order. DataSent reports e.Buffer,
+                    // which is this same payload array.
+                    SocketAsyncEventArgs txEventArgs = this.CreateNewSocketAsyncEventArgsPoolItem();
+                    txEventArgs.UserToken = stateObject;
+                    txEventArgs.SetBuffer(payload, 0, payload.Length);
                     // Completed is not raised for a synchronous completion, so the callback is
                     // called directly.
-                    if (!stateObject.socket.SendAsync(stateObject.txEventArgs))
-                        this.SendCallback(stateObject.txEventArgs);
+                    if (!stateObject.socket.SendAsync(txEventArgs))
+                        this.SendCallback(txEventArgs);
                 }
                 catch (Exception ex)
                 {
@@ -508,10 +529,10 @@ namespace Minonia.Transport.TCP
                 // next receive is not posted until handlers return.
                 this.OnDataReceived(new TcpPayloadEventArgs((IPEndPoint)stateObject.socket.RemoteEndPoint, buffer, stateObject.sessionId));
 
-                // On synchronous completion Completed is not raised, so the next chunk is handled
-                // by recursion.
+                // On synchronous completion Completed is not raised, so the next chunk is handed
+                // to the thread pool rather than handled by recursion on this stack.
                 if (!stateObject.socket.ReceiveAsync(e))
-                    this.ReceiveCallback(e);
+                    Task.Run(() => this.ReceiveCallback(e));
             }
             catch (Exception ex)
             {
@@ -531,21 +552,26 @@ namespace Minonia.Transport.TCP
         }
 
         /// <summary>
-        /// The disposed flag makes cleanup and ClientDisconnected happen once per session, even
-        /// when DisconnectClient and a failed receive both close it.
+        /// The disposed flag, checked and set under the session's lock, makes cleanup and
+        /// ClientDisconnected happen once per session, even when DisconnectClient and a failed
+        /// receive both close it.
         /// </summary>
         private void CloseClientSocket(StateObject stateObject, bool serverStopped)
         {
-            if (stateObject is null || stateObject.disposed) return;
-
-            stateObject.disposed = true;
+            if (stateObject is null) return;
+            lock (stateObject)
+            {
+                if (stateObject.disposed) return;
+                stateObject.disposed = true;
+            }
             // Read before the socket is closed, because a closed socket throws
             // ObjectDisposedException on RemoteEndPoint.
             IPEndPoint remoteEndPoint = (IPEndPoint)stateObject.socket.RemoteEndPoint;
             ShutdownSocket(stateObject.socket);
             this.activeSessions.TryRemove(stateObject.sessionId, out _);
-            // The args go back to the pools for reuse by later connections.
-            rxEventArgsPool.Push(stateObject.rxEventArgs);
+            // The args go back to the pools for reuse by later connections. The receive may still
+            // be pending on the session's own args, so fresh ones take their place in the pool.
+            rxEventArgsPool.Push(this.CreateNewSocketAsyncEventArgsPoolItem());
             txEventArgsPool.Push(stateObject.txEventArgs);
 
             if (!serverStopped)

@@ -263,15 +263,13 @@ namespace Minonia.Transport.TCP
                     }
                 }
                 this.remoteEndPoint = remoteEndPoint;
-                // Always an IPv4 socket. After Bind, localEndPoint holds the actual address, so a
-                // port-0 request becomes the concrete port, and later Connect calls bind to that
-                // same port.
+                // Always an IPv4 socket. localEndPoint keeps the requested address, so with port 0
+                // every Connect binds to a new ephemeral port, not to one still in TIME_WAIT.
                 this.transport = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 this.transport.NoDelay = true;
                 this.transport.Bind(localEndPoint);
-                this.localEndPoint = (IPEndPoint)this.transport.LocalEndPoint;
 
-                this.LogVerbose($"TcpTransport is bound to local end point {this.localEndPoint}");
+                this.LogVerbose($"TcpTransport is bound to local end point {this.transport.LocalEndPoint}");
 
                 SocketAsyncEventArgs args = new SocketAsyncEventArgs();
                 args.Completed += this.IO_Completed;
@@ -283,10 +281,14 @@ namespace Minonia.Transport.TCP
             catch (SocketException ex)
             {
                 LogException($"Connect failed with socket exception: {ex}");
+                this.tmrConnectTimeout.Stop();
+                this.ForceShutdown(ConnectionState.HostNotReachable);
             }
             catch (Exception ex)
             {
                 this.LogException(ex.ToString());
+                this.tmrConnectTimeout.Stop();
+                this.ForceShutdown(ConnectionState.HostNotReachable);
             }
         }
 
@@ -375,12 +377,13 @@ namespace Minonia.Transport.TCP
 
         /// <summary>
         /// Always raises the reason, even when nothing was connected, such as after a failed or
-        /// timed-out connect.
+        /// timed-out connect, whose socket is closed here.
         /// </summary>
         private void ForceShutdown(ConnectionState reason)
         {
             this.forceShutdown = true;
             this.Disconnect();
+            this.transport?.Close();
             this.OnConnectionStateChanged(new ConnectionStateChangedEventArgs(false, reason, ""));
             this.forceShutdown = false;
         }
@@ -486,9 +489,10 @@ namespace Minonia.Transport.TCP
                     // can post an asynchronous receive operation
                     bool pending = so.socket.ReceiveAsync(e);
 
-                    // Have another go via recursion if I/O is handled synchronously
+                    // Have another go on the thread pool, not by recursion, if I/O is handled
+                    // synchronously
                     if (!pending)
-                        this.ReceiveCallback(e);
+                        System.Threading.Tasks.Task.Run(() => this.ReceiveCallback(e));
                 }
             }
             catch (Exception ex)

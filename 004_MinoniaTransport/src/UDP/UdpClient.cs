@@ -319,6 +319,8 @@ namespace Minonia.Transport.UDP
             {
                 if (args != null) OnDataSent(args);
             }
+            // A failed send has been reported above, and only once.
+            if (args != null) return;
 
             if (bytesSent != buffer.Length)
             {
@@ -424,6 +426,8 @@ namespace Minonia.Transport.UDP
 			{
                 if (args != null) OnDataSent(args);
             }
+			// A failed send has been reported above, and only once.
+			if (args != null) return;
 
 			if (bytesSent != state.buffer.Length)
 			{

@@ -31,7 +31,7 @@ namespace Minonia.Transport.UDP
             set 
             {
                 // If not changing adapters, return.
-                if (value.Equals(adapter)) return;
+                if (Equals(value, adapter)) return;
 
                 adapter = value;
                 if (adapter != null)

@@ -76,8 +76,16 @@ namespace Minonia.Transport.UDP
                 myEvent = DataReceived;
             }
 
-            if (myEvent != null)
-                myEvent(this, args);
+            // A subscriber that throws is logged, so the receive loop goes on.
+            try
+            {
+                if (myEvent != null)
+                    myEvent(this, args);
+            }
+            catch (Exception ex)
+            {
+                LogException(ex.ToString());
+            }
         }
 
         /// <summary>
@@ -442,7 +450,8 @@ namespace Minonia.Transport.UDP
             // Ensure that the socket is open before proceeding.
             CheckSocketStateAndOpen();
 
-            using (SocketAsyncEventArgs e = new SocketAsyncEventArgs())
+            // Not disposed here while the send may be pending: SendToAsyncCallback disposes it.
+            SocketAsyncEventArgs e = new SocketAsyncEventArgs();
             {
                 StateObject state = new StateObject();
                 state.socket = transport;
@@ -469,6 +478,7 @@ namespace Minonia.Transport.UDP
                     // Failures to start the send are only logged; no DataSent event is raised for
                     // them.
                     LogException(ex.ToString());
+                    e.Dispose();
                 }
             }
         }
@@ -502,6 +512,7 @@ namespace Minonia.Transport.UDP
                 // operation rather than the state object.
                 OnDataSent(new UdpDataTransferEventArgs(TransportResult.SocketSendError, e.SocketError, (IPEndPoint)e.RemoteEndPoint, null, e.BytesTransferred));
             }
+            e.Dispose();
         }
 
         /// <summary>
@@ -587,16 +598,14 @@ namespace Minonia.Transport.UDP
                 if (IsOpen)
                 {
                     // The same SocketAsyncEventArgs and buffer are reposted, after errors too. A
-                    // synchronous completion is handled by a direct recursive call on this thread.
+                    // synchronous completion is handed to the thread pool, not recursed into.
                     bool pending = state.socket.ReceiveFromAsync(e);
                     if (!pending)
-                        ReceiveFromAsyncCallback(e);
+                        System.Threading.Tasks.Task.Run(() => ReceiveFromAsyncCallback(e));
                 }
             }
             catch (Exception ex)
             {
-                // An exception from a DataReceived handler also lands here, and after it no
-                // further receive is posted.
                 LogException(ex.ToString());
             }
         }

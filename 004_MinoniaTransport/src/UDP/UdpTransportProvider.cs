@@ -492,6 +492,8 @@ namespace Minonia.Transport.UDP
         #region NetworkChange Events
         private void AcceptNetworkEvents()
         {
+            // Removed first, so a second Connect does not subscribe twice.
+            NetworkChange.NetworkAddressChanged -= NetworkAddressChanged;
             NetworkChange.NetworkAddressChanged += NetworkAddressChanged;
         }
 
