@@ -20,6 +20,10 @@ namespace Minonia.AES70.Discovery
         private Ocp1Gateway gateway = null;
         private Timer timeoutTmr;
         private bool disposedValue;
+        /// <summary>
+        /// 1 once Identified or TimedOut has been raised; only one of them is.
+        /// </summary>
+        private int finished;
         #endregion
 
         #region public resources
@@ -111,7 +115,7 @@ namespace Minonia.AES70.Discovery
                 default:
                     LogWarning($"{nameof(OmneoDeviceIdentifier)} failed to connect. Aborting with TimeOut event");
                     CleanUp();
-                    OnTimedOut();
+                    if (System.Threading.Interlocked.Exchange(ref finished, 1) == 0) OnTimedOut();
                     break;
             }
         }
@@ -185,7 +189,7 @@ namespace Minonia.AES70.Discovery
             {
                 timeoutTmr.Stop();
                 CleanUp();
-                OnIdentified();
+                if (System.Threading.Interlocked.Exchange(ref finished, 1) == 0) OnIdentified();
             }
 
 
@@ -198,7 +202,7 @@ namespace Minonia.AES70.Discovery
         {
             LogWarning($"{nameof(OmneoDeviceIdentifier)} timed out");
             CleanUp();
-            OnTimedOut();
+            if (System.Threading.Interlocked.Exchange(ref finished, 1) == 0) OnTimedOut();
         }
 
         /// <summary>
@@ -241,14 +245,14 @@ namespace Minonia.AES70.Discovery
         #region Dispose support
         protected virtual void Dispose(bool disposing)
         {
-            // A second Dispose call does nothing. CleanUp runs here only while the gateway still
-            // reports being connected.
+            // A second Dispose call does nothing. CleanUp also runs while the gateway is still
+            // connecting, so the timer cannot fire after Dispose.
             if (!disposedValue)
             {
                 if (disposing)
                 {
                     // dispose managed state (managed objects).
-                    if (null != gateway && gateway.IsConnected)
+                    if (null != gateway)
                     {
                         CleanUp();
                     }

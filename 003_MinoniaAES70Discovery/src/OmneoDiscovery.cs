@@ -185,7 +185,7 @@ namespace Minonia.AES70.Discovery
         {
             IsRunning = false;
             LogVerbose("Stopping Discovery");
-            browser.Stop();
+            browser?.Stop();
             refreshTimer.Stop();
             // Handlers are removed before Dispose, so identifiers stopped here do not call back
             // into the cache. The cache is then cleared without raising DeviceRemoved or
@@ -197,7 +197,7 @@ namespace Minonia.AES70.Discovery
                 device.Value.Dispose();
             }
             devicesAwaitingDetails.Clear();
-            getDetailsQueue.Clear();
+            lock (getDetailsQueue) getDetailsQueue.Clear();
             discoveredDevices.Clear();
         }
 
@@ -215,7 +215,7 @@ namespace Minonia.AES70.Discovery
                     device.ServiceType = OcpServiceType.Insecure;
                     device.IPAddress = e.Address;
                     device.Port = e.Port;
-                    getDetailsQueue.Enqueue(device);
+                    lock (getDetailsQueue) getDetailsQueue.Enqueue(device);
                     GetDeviceDetails();
                 }
                 else if (e.AdvertisedService == secureService)
@@ -267,9 +267,14 @@ namespace Minonia.AES70.Discovery
         {
             // Takes one device per call. If that host is already being identified, the dequeued
             // entry is dropped rather than requeued.
-            if (0 == getDetailsQueue.Count) return;
-
-            OmneoDevice device = getDetailsQueue.Dequeue();
+            // Browser answers, identifier callbacks and the refresh timer run on different threads,
+            // so the queue is only touched under its lock.
+            OmneoDevice device;
+            lock (getDetailsQueue)
+            {
+                if (0 == getDetailsQueue.Count) return;
+                device = getDetailsQueue.Dequeue();
+            }
             if (devicesAwaitingDetails.ContainsKey(device.HostName))
                 return;
 
@@ -361,9 +366,12 @@ namespace Minonia.AES70.Discovery
             {
                 if (item.Value.ServiceType == OcpServiceType.Insecure)
                 {
-                    if (!getDetailsQueue.Contains(item.Value))
+                    lock (getDetailsQueue)
                     {
-                        getDetailsQueue.Enqueue(item.Value.Clone());
+                        if (!getDetailsQueue.Contains(item.Value))
+                        {
+                            getDetailsQueue.Enqueue(item.Value.Clone());
+                        }
                     }
                 }
             }

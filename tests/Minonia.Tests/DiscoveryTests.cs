@@ -160,6 +160,24 @@ namespace Minonia.Tests
         }
 
         [Fact]
+        public void AnIdentifierThatTimesOutDoesNotAlsoReportIdentified()
+        {
+            // A peer on 127.0.0.1 that accepts and never answers.
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var device = new OmneoDevice { HostName = "silent", IPAddress = "127.0.0.1", Port = (ushort)((IPEndPoint)listener.LocalEndpoint).Port };
+            var outcome = new Inbox<string>();
+            using var identifier = new OmneoDeviceIdentifier(TransportTests.Loopback(), device, 500);
+            identifier.TimedOut += (s, e) => outcome.Add("timed out");
+            identifier.Identified += (s, e) => outcome.Add("identified");
+            using var peer = listener.AcceptTcpClient();
+            listener.Stop();
+
+            Assert.Equal("timed out", outcome.Next());
+            Assert.True(outcome.None(o => true, 1500));
+        }
+
+        [Fact]
         public void UdpTransportProviderTalksToTheTestHostAndReceivesAJoinedGroup()
         {
             // In the test host: echo one datagram back, and send it on to group 239.77.0.1 too.
