@@ -108,15 +108,15 @@ namespace Minonia.Utilities
             if (bytes.Length * 8 > MAX_BITS)
                 throw new ArgumentException("array is too big.", "bytes");
 
-            // Reverses byte order only, not bits within a byte, and does it in the caller's array
-            // before the copy.
-            if (littleEndian)
-                Array.Reverse(bytes);
-
             bitstring = new byte[bytes.Length];
 
             // Later changes to the caller's array do not reach this buffer.
             Array.Copy(bytes, bitstring, bytes.Length);
+
+            // Reverses byte order only, not bits within a byte, and does it in the copy, so the
+            // caller's array is left as it was.
+            if (littleEndian)
+                Array.Reverse(bitstring);
             length = bitstring.Length * BITS_PER_BYTE;
         }
 

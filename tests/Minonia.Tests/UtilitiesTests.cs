@@ -34,6 +34,10 @@ namespace Minonia.Tests
             Assert.Equal("MXE5", Codec.ToString(Codec.GetBytes("xMXE5"), 1, 4));
             Assert.Equal(new byte[] { 2, 3 }, Codec.ToByteArray(new byte[] { 1, 2, 3, 4 }, 1, 2));
             Assert.Equal((ushort)0x3412, Codec.ToUInt16(new byte[] { 0x12, 0x34 }, 0, true));
+
+            var littleEndian = new byte[] { 0x01, 0x80 };
+            new Bitstring(littleEndian, false, true);
+            Assert.Equal(new byte[] { 0x01, 0x80 }, littleEndian);
         }
 
         [Fact]
