@@ -232,8 +232,9 @@ namespace Galladex.MXE5Api
 
 		void HandleElapsed(object sender, ElapsedEventArgs e)
 		{
-			// After the first tick the timer switches from the delay to the repeat interval.
-			if (rampTimer.Interval != AutoRepeatInterval)
+			// After the first tick the timer switches from the delay to the repeat interval; an
+			// interval of zero (one repeat only) is not a valid timer interval and is not set.
+			if (rampTimer.Interval != AutoRepeatInterval && AutoRepeatInterval > 0)
 				rampTimer.Interval = AutoRepeatInterval;
 
             if (direction == RampDirection.Up)

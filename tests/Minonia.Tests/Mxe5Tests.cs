@@ -285,6 +285,12 @@ namespace Minonia.Tests
             level.Next(e => e.Value == 5);
             Assert.True(level.None(e => e.Value > 5, 300));
             Assert.Equal(5f, c.Level("dsp/overlay/zone_mixer/zone/0/level"));
+
+            // A negative interval means zero: one repeat after the delay, then the ramp stops.
+            block.AutoRepeatInterval = -1;
+            block.Decrease();
+            level.Next(e => e.Value == 3);
+            Assert.True(level.None(e => e.Value < 3, 300));
         }
 
         private class Sink : LoggerRoot
