@@ -92,6 +92,30 @@ namespace Minonia.Tests
         }
 
         [Fact]
+        public void ASessionClosedWhileItsReceiveIsPendingDoesNotHurtTheNextOne()
+        {
+            var serverObserver = new ServerObserver();
+            using var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, 0), 1);
+            server.RegisterObserver(serverObserver);
+            server.Start();
+            int port = ((IPEndPoint)server.ServerSocket.LocalEndPoint).Port;
+            // The closed session's receive may still be pending when the next client is accepted.
+            for (int i = 0; i < 30; i++)
+            {
+                using var first = new TcpClient();
+                first.Connect(IPAddress.Loopback, port);
+                serverObserver.Events.Next(e => e == "connected");
+                server.DisconnectClient(serverObserver.SessionId);
+                using var second = new TcpClient();
+                second.Connect(IPAddress.Loopback, port);
+                serverObserver.Events.Next(e => e == "connected");
+                second.GetStream().Write(Encoding.ASCII.GetBytes("n" + i));
+                serverObserver.Events.Next(e => e == "data:n" + i);
+                server.DisconnectClient(serverObserver.SessionId);
+            }
+        }
+
+        [Fact]
         public void UdpClientReportsASendThatFailsOnce()
         {
             using var client = new Minonia.Transport.UDP.UdpClient(new IPEndPoint(IPAddress.Loopback, 0), FreePort());
