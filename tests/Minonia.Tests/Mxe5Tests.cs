@@ -313,6 +313,7 @@ namespace Minonia.Tests
                 analog.Initialize(c.Id, 13);
                 var dsp = new DspInput();
                 dsp.Initialize(c.Id, 25);
+                new DspOutput().Initialize(c.Id, 25);
                 var logic = new VirtualLogic();
                 logic.Initialize(c.Id, 101);
                 dsp.SetLevel(5);
@@ -321,6 +322,7 @@ namespace Minonia.Tests
                 Assert.Contains("MXE5 Analog Input Control error: Controller with ID 9999 does not exist.", sink.Messages);
                 Assert.Contains("MXE5 Analog Input Control error: Block ID 13 is invalid, must be between 1 and 12", sink.Messages);
                 Assert.Contains("MXE5 Dsp Input Control error: Block ID 25 is invalid, must be between 1 and 24", sink.Messages);
+                Assert.Contains("MXE5 Dsp Output Control error: Block ID 25 is invalid, must be between 1 and 24", sink.Messages);
                 Assert.Contains("MXE5 Dsp Input Control error: Component not initialized!", sink.Messages);
                 Assert.Contains("MXE5 Virtual Logic Control error: Component not initialized!", sink.Messages);
             }
