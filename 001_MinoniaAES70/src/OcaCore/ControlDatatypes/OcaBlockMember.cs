@@ -44,11 +44,11 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
 
         public override void Decode(byte[] data, int startIndex)
         {
-            // The size check uses the sizes of the current field values, so for variable-length
-            // members it reflects the previous contents, not the incoming bytes.
-            if (startIndex + EncodedSize > data.Length)
+            // The size check uses the size of an empty member, not that of the previous contents.
+            var minimumSize = new OcaBlockMember().EncodedSize;
+            if (startIndex + minimumSize > data.Length)
             {
-                var msg = $"Data array is too small to read a {EncodedSize}-byte value at offset {startIndex}.";
+                var msg = $"Data array is too small to read a {minimumSize}-byte value at offset {startIndex}.";
                 throw new System.ArgumentOutOfRangeException("startIndex", msg);
             }
             var index = startIndex;

@@ -52,11 +52,12 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
 
         public override void Decode(Byte[] data, Int32 startIndex)
         {
-            // The check uses the current blob size, not the length about to be decoded, so it
-            // limits the decoded blob only if the blob reports that length.
-            if (startIndex + this.EncodedSize > data.Length)
+            // The check uses the size of an empty parameter set, not the current blob size; the blob
+            // checks its own length when it is decoded.
+            var minimumSize = new OcaLibVolData_ParamSet().EncodedSize;
+            if (startIndex + minimumSize > data.Length)
             {
-                var msg = string.Format("Data array is too small to read a {0}-byte value at offset {1}.", this.EncodedSize, startIndex);
+                var msg = string.Format("Data array is too small to read a {0}-byte value at offset {1}.", minimumSize, startIndex);
                 throw new ArgumentOutOfRangeException("startIndex", msg);
             }
 

@@ -62,11 +62,12 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
 
         public override void Decode(Byte[] data, Int32 startIndex)
         {
-            // The bounds check uses the current field sizes, so it runs before decoding replaces
-            // their contents.
-            if (startIndex + this.EncodedSize > data.Length)
+            // The bounds check uses the size of an empty identification, not that of the current
+            // contents, which decoding replaces.
+            var minimumSize = new OcaObjectIdentification().EncodedSize;
+            if (startIndex + minimumSize > data.Length)
             {
-                var msg = string.Format("Data array is too small to read a {0}-byte value at offset {1}.", this.EncodedSize, startIndex);
+                var msg = string.Format("Data array is too small to read a {0}-byte value at offset {1}.", minimumSize, startIndex);
                 throw new ArgumentOutOfRangeException("startIndex", msg);
             }
 

@@ -52,11 +52,12 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
 
         public override void Decode(byte[] data, int startIndex)
         {
-            // The check uses the current Name's size, not the incoming one, so it is only a rough
-            // guard against short buffers.
-            if (startIndex + EncodedSize > data.Length)
+            // The check uses the size of a port with an empty name, not the current Name's size, so
+            // it is only a rough guard against short buffers.
+            var minimumSize = new OcaPort().EncodedSize;
+            if (startIndex + minimumSize > data.Length)
             {
-                var msg = $"Data array is too small to read a {EncodedSize}-byte value at offset {startIndex}.";
+                var msg = $"Data array is too small to read a {minimumSize}-byte value at offset {startIndex}.";
                 throw new System.ArgumentOutOfRangeException("startIndex", msg);
             }
             var index = startIndex;
