@@ -71,6 +71,12 @@ namespace Minonia.Tests
             var int8Sensor = new OcaInt8Sensor(gateway, 43);
             await int8Sensor.GetReading();
             Assert.Equal(-2, int8Sensor.Reading);
+            var maxLen = new List<ushort>();
+            var stringSensor = new OcaStringSensor(gateway, 44);
+            stringSensor.MaxLenChanged += (s, e) => maxLen.Add(stringSensor.MaxLen);
+            gateway.Answer = new OcaUInt16(64).Encode();
+            await stringSensor.GetMaxLen();
+            Assert.Equal(new ushort[] { 64 }, maxLen);
 
             var subscriptions = new OcaSubscriptionManager(gateway);
             var method = new OcaMethod(new OcaONo(40), new OcaMethodID(1, 1));

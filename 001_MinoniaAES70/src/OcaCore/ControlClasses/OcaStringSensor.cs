@@ -64,6 +64,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             // reading, so it has its own cached value and change event.
             maxLenProp = new OcaPropertySync<OcaUInt16>(
                 this, "MaxLen", DefLevel, 2, 2, 3);
+            maxLenProp.ValueChanged += (s, e) => OnMaxLenChanged();
             // A null handler is skipped, so a caller can omit it without adding an empty
             // subscription.
             if (handler != null)
@@ -105,8 +106,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public event EventHandler MaxLenChanged;
 
         /// <summary>
-        /// Derived classes must handle this method. Otherwise the compiler
-        /// will issue warning CS0067.
+        /// Raised when maxLenProp changes; derived classes may raise it too.
         /// </summary>
         protected virtual void OnMaxLenChanged()
         {
