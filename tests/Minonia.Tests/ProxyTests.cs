@@ -100,6 +100,7 @@ namespace Minonia.Tests
                 ControlClassFactory.LoadExternalClasses = true;
                 var gateway = new RecordingGateway();
                 Assert.IsType<OcaMute>(ControlClassFactory.CreateControlClass(new OcaClassIdentification("1.1.1.2", 2), gateway, new OcaONo(5)));
+                Assert.IsType<OcaUInt16Actuator>(ControlClassFactory.CreateControlClass(new OcaClassIdentification("1.1.1.1.7", 2), gateway, new OcaONo(7)));
                 var addOn = ControlClassFactory.CreateControlClass(AddOnGain.ClassIdentification, gateway, new OcaONo(6));
                 Assert.Equal((typeof(AddOnGain).FullName, 6u), (addOn?.GetType().FullName, addOn?.ObjectNumber.Value));
             }

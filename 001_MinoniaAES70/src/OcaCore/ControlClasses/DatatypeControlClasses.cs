@@ -401,6 +401,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 	/// <summary>
 	/// OcaUInt16Actuator (class 1.1.1.1.7)
 	/// </summary>
+	[OcaControlClass]
 	public class OcaUInt16Actuator : Minonia.AES70.OcaCore.ControlClasses.OcaBasicValueActuator<Minonia.AES70.OcaCore.ControlDatatypes.OcaUInt16>
 	{
 		public static readonly Minonia.AES70.OcaCore.ControlDatatypes.OcaClassIdentification ClassIdentification = new Minonia.AES70.OcaCore.ControlDatatypes.OcaClassIdentification("1.1.1.1.7", 2);
