@@ -15,7 +15,8 @@ namespace Minonia.Tests
         {
             public readonly Inbox<string> Events = new Inbox<string>();
             public int SessionId;
-            public void ClientConnectedCallback(object sender, TcpServerClientEventArgs e) { SessionId = e.SessionId; Events.Add("connected"); }
+            public System.Action<int> OnConnected;
+            public void ClientConnectedCallback(object sender, TcpServerClientEventArgs e) { SessionId = e.SessionId; Events.Add("connected"); OnConnected?.Invoke(e.SessionId); }
             public void ClientDisconnectedCallback(object sender, TcpServerClientEventArgs e) => Events.Add("disconnected");
             public void DataSentCallback(object sender, TcpPayloadEventArgs e) { }
             public void DataReceivedCallback(object sender, TcpPayloadEventArgs e) => Events.Add("data:" + Encoding.ASCII.GetString(e.Payload));
@@ -92,13 +93,21 @@ namespace Minonia.Tests
         }
 
         [Fact]
-        public void ASessionClosedWhileItsReceiveIsPendingDoesNotHurtTheNextOne()
+        public void ASessionClosedAtOnceOrWhileItsReceiveIsPendingDoesNotHurtTheNextOne()
         {
             var serverObserver = new ServerObserver();
             using var server = new TcpServer(new IPEndPoint(IPAddress.Loopback, 0), 1);
             server.RegisterObserver(serverObserver);
             server.Start();
             int port = ((IPEndPoint)server.ServerSocket.LocalEndPoint).Port;
+            // A session refused as soon as it is reported, before its first receive is posted.
+            serverObserver.OnConnected = id => server.DisconnectClient(id);
+            using (var refused = new TcpClient())
+            {
+                refused.Connect(IPAddress.Loopback, port);
+                serverObserver.Events.Next(e => e == "disconnected");
+            }
+            serverObserver.OnConnected = null;
             // The closed session's receive may still be pending when the next client is accepted.
             for (int i = 0; i < 30; i++)
             {

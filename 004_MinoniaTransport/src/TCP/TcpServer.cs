@@ -452,9 +452,18 @@ namespace Minonia.Transport.TCP
                 this.LogVerbose($"There are {this.activeSessions.Count} clients connected to the server");
 
                 // On synchronous completion the receive is handed to the thread pool instead of
-                // running inline, so the accept loop continues without waiting for it.
-                if (!e.AcceptSocket.ReceiveAsync(rxEventArgs))
-                    Task.Run(() => this.ReceiveCallback(rxEventArgs));
+                // running inline, so the accept loop continues without waiting for it. The session
+                // may already be closed (DisconnectClient after ClientConnected), which throws here.
+                try
+                {
+                    if (!e.AcceptSocket.ReceiveAsync(rxEventArgs))
+                        Task.Run(() => this.ReceiveCallback(rxEventArgs));
+                }
+                catch (Exception ex)
+                {
+                    this.LogException(ex.ToString());
+                    this.CloseClientSocket(stateObject, serverStopped: false);
+                }
             }
             else
             {
