@@ -646,9 +646,9 @@ namespace Minonia.AES70.Ocp1
 
         public async Task<Ocp1Response> SendCommandAsync(OcaONo targetONo, OcaMethodID methodID, Ocp1OutboundParameters parameters)
         {
+            if (!isConnected) throw new InvalidOperationException("OCP.1 Gateway is not connected");
             // RunContinuationsAsynchronously keeps the awaiting caller's code from running inline
             // inside DecodeResponse when SetResult is called on the receive path.
-            if (!isConnected) throw new InvalidOperationException("OCP.1 Gateway is not connected");
             var taskCompletionSource = new TaskCompletionSource<Ocp1Response>(TaskCreationOptions.RunContinuationsAsynchronously);
             EnqueueMessage(EncodeCommand(OcpMessageType.Command, targetONo, methodID, parameters, taskCompletionSource), false);
             return await taskCompletionSource.Task;

@@ -422,10 +422,13 @@ namespace Minonia.Transport.TCP
         private void AcceptCallback(SocketAsyncEventArgs e)
         {
             if (!this.active) return;
-            // A failed accept, such as a peer resetting early, brings no socket: listen again.
+            // A failed accept brings no socket. After a peer that reset or gave up early the
+            // server listens again; any other error ends the accept loop, as before.
             if (e.SocketError != SocketError.Success)
             {
-                this.AcceptClients(e);
+                this.LogWarning($"TcpServer accept failed: {e.SocketError}");
+                if (e.SocketError == SocketError.ConnectionReset || e.SocketError == SocketError.ConnectionAborted)
+                    this.AcceptClients(e);
                 return;
             }
 
