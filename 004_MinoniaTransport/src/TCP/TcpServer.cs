@@ -251,13 +251,8 @@ namespace Minonia.Transport.TCP
             // connection is refused.
             for (int i = 0; i < maxConnections; i++)
             {
-                SocketAsyncEventArgs rxEventArgs = new SocketAsyncEventArgs();
-                rxEventArgs.Completed += this.IO_Completed;
-                rxEventArgsPool.Push(rxEventArgs);
-
-                SocketAsyncEventArgs txEventArgs = new SocketAsyncEventArgs();
-                txEventArgs.Completed += this.IO_Completed;
-                txEventArgsPool.Push(txEventArgs);
+                rxEventArgsPool.Push(this.CreateNewSocketAsyncEventArgsPoolItem());
+                txEventArgsPool.Push(this.CreateNewSocketAsyncEventArgsPoolItem());
             }
             this.acceptEventArgs = new SocketAsyncEventArgs();
             this.acceptEventArgs.Completed += this.IO_Completed;
