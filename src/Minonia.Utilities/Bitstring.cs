@@ -30,7 +30,7 @@ namespace Minonia.Utilities
         public byte[] Value
         {
             get { return bitstring; }
-            private set { bitstring = this.Value; }
+            private set { bitstring = value; }
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Minonia.Utilities
                 throw new ArgumentNullException("bytes", "cannot be null.");
 
             // An empty array passes and gives length 0, after which Get, Or and And always throw.
-            if (bytes.Length * 8 > MAX_BITS)
+            if (bytes.Length * BITS_PER_BYTE > MAX_BITS)
                 throw new ArgumentException("array is too big.", "bytes");
 
             bitstring = new byte[bytes.Length];
