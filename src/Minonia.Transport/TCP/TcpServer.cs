@@ -583,7 +583,7 @@ namespace Minonia.Transport.TCP
 
             if (!serverStopped)
             {
-                this.OnClientDisconnected(new TcpServerClientEventArgs((IPEndPoint)remoteEndPoint, stateObject.sessionId));
+                this.OnClientDisconnected(new TcpServerClientEventArgs(remoteEndPoint, stateObject.sessionId));
                 this.LogVerbose($"There are {this.activeSessions.Count} clients connected to the server");
                 if (this.activeSessions.Count == 0)
                     this.LogVerbose("TcpServer is waiting for connections");
