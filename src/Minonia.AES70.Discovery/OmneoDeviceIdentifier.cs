@@ -84,7 +84,7 @@ namespace Minonia.AES70.Discovery
             timeoutTmr.Start();
             // The observer is registered and the device manager built before Connect. This way
             // state changes raised during connecting reach HandleConnectionStateChanged.
-            gateway = new Ocp1Gateway(adapter, DiscoveredDevice.IPAddress, (int)DiscoveredDevice.Port);
+            gateway = new Ocp1Gateway(adapter, DiscoveredDevice.IPAddress, DiscoveredDevice.Port);
             gateway.RegisterObserver(this);
             deviceManager = new OcaDeviceManager(gateway);
             gateway.Connect();
@@ -157,12 +157,12 @@ namespace Minonia.AES70.Discovery
         {
             try
             {
-                (OcaStatus status, OcaDeviceManager.ModelDescriptionStruct deviceName) = await deviceManager.GetModelDescription().ConfigureAwait(false);
+                (OcaStatus status, OcaDeviceManager.ModelDescriptionStruct modelDescription) = await deviceManager.GetModelDescription().ConfigureAwait(false);
                 if (status == OcaStatus.OK)
                 {
-                    DiscoveredDevice.Manufacturer = deviceName.Manufacturer;
-                    DiscoveredDevice.Model = deviceName.Name;
-                    DiscoveredDevice.Version = deviceName.Version;
+                    DiscoveredDevice.Manufacturer = modelDescription.Manufacturer;
+                    DiscoveredDevice.Model = modelDescription.Name;
+                    DiscoveredDevice.Version = modelDescription.Version;
                 }
             }
             catch (Exception e)

@@ -258,7 +258,7 @@ namespace Minonia.AES70.Discovery
             if (e.AdvertisedService == secureService) hostName = e.HostName + ".ocasec";
             if (discoveredDevices.ContainsKey(hostName))
             {
-                discoveredDevices.TryRemove(hostName, out OmneoDevice tempDev);
+                discoveredDevices.TryRemove(hostName, out _);
                 OnCacheChanged(DiscoveredDevices);
             }
         }
@@ -340,7 +340,7 @@ namespace Minonia.AES70.Discovery
                 devicesAwaitingDetails.TryRemove(device.HostName, out _);
                 if (discoveredDevices.ContainsKey(device.HostName))
                 {
-                    discoveredDevices.TryRemove(device.HostName, out OmneoDevice tempDev);
+                    discoveredDevices.TryRemove(device.HostName, out _);
                     LogWarning("OmneoDiscovery timed out waiting for " + device.HostName + " to answer questions. Device has been removed from cache.");
                     OnDeviceRemoved(new OmneoDeviceEventArgs(device));
                     OnCacheChanged(DiscoveredDevices);
