@@ -357,8 +357,7 @@ namespace Minonia.AES70.Ocp1
                 // IP address throws and leaves the old address in place.
                 if (string.IsNullOrEmpty(value) || ipAddress == value) return;
 
-                IPAddress addr;
-                if (System.Net.IPAddress.TryParse(value, out addr))
+                if (System.Net.IPAddress.TryParse(value, out _))
                 {
                     ipAddress = value;
                 }
@@ -474,7 +473,7 @@ namespace Minonia.AES70.Ocp1
                     OnConnectionStateChanged(new OcpConnectionStateChangedEventArgs(false,
                                                                                     OcpConnectionState.Connecting,
                                                                                     msg));
-                    bool res = transport.Connect(ep, (ITcpTransportObserver)this);
+                    transport.Connect(ep, this);
                 }
             }
             catch (Exception ex)
@@ -733,14 +732,14 @@ namespace Minonia.AES70.Ocp1
             // so a full message is pduSize + 1 bytes long.
             pduSize.Value += OCP1_HEADER_SIZE;
 
-            var y = new List<byte>();
-            y.AddRange(SYNC_VAL.Encode());
-            y.AddRange(PROTOCOL_VERSION.Encode());
-            y.AddRange(pduSize.Encode());
-            y.Add((byte)msgType);
-            y.AddRange(msgCount.Encode());
+            var header = new List<byte>();
+            header.AddRange(SYNC_VAL.Encode());
+            header.AddRange(PROTOCOL_VERSION.Encode());
+            header.AddRange(pduSize.Encode());
+            header.Add((byte)msgType);
+            header.AddRange(msgCount.Encode());
 
-            return y.ToArray();
+            return header.ToArray();
         }
 
         #endregion
@@ -984,8 +983,8 @@ namespace Minonia.AES70.Ocp1
                             // check if type is known
                             if (rxBuffer[7] < (byte) OcpMessageType.Command || rxBuffer[7] > (byte) OcpMessageType.KeepAlive)
                             {
-                                // The range check accepts every byte value from OcaCommandResponse
-                                // to OcaKeepAlive, so it depends on the accepted message types
+                                // The range check accepts every byte value from Command to
+                                // KeepAlive, so it depends on the accepted message types
                                 // having contiguous enum values.
                                 LogWarning(string.Format("OCP.1 Error: Unknown pdu type from {0}", e.RemoteEP));
                                 rxBuffer.RemoveRange(0, (int) pduSize.Value + 1);
@@ -1249,7 +1248,7 @@ namespace Minonia.AES70.Ocp1
                 {
                     if (transport != null)
                     {
-                        transport.RemoveObserver((ITcpTransportObserver)this);
+                        transport.RemoveObserver(this);
                         transport.Dispose();
                     }
                     if (keepAliveTimer != null)
