@@ -67,7 +67,7 @@ namespace Minonia.AES70.Ocp1
             }
 
             if (localEvent != null)
-                EventMarshaller.Marshall((Delegate)localEvent, this, EventArgs.Empty);
+                EventMarshaller.Marshall(localEvent, this, EventArgs.Empty);
         }
 
         public event EventHandler<Ocp1CmdEventArgs> CommandReceived;
@@ -83,7 +83,7 @@ namespace Minonia.AES70.Ocp1
             }
 
             if (localEvent != null)
-                EventMarshaller.Marshall((Delegate)localEvent, this, e);
+                EventMarshaller.Marshall(localEvent, this, e);
         }
 
         public event EventHandler<Ocp1NtfEventArgs> NotificationReceived;
@@ -99,7 +99,7 @@ namespace Minonia.AES70.Ocp1
             }
 
             if (localEvent != null)
-                EventMarshaller.Marshall((Delegate)localEvent, this, e);
+                EventMarshaller.Marshall(localEvent, this, e);
         }
 
         #endregion
@@ -254,7 +254,7 @@ namespace Minonia.AES70.Ocp1
 
                 #region Check for unkown message types
 
-                if ((int)header.MessageType < 0 || (int)header.MessageType > 4)
+                if ((int)header.MessageType < 0 || header.MessageType > OcpMessageType.KeepAlive)
                 {
                     LogWarning(string.Format("OCP.1 Error: Unknown message type from {0}, message has been discarded", e.RemoteEndPoint));
                     rxBuffer.RemoveRange(0, messageSize + 1);
@@ -474,9 +474,8 @@ namespace Minonia.AES70.Ocp1
         private void HandleClientMissing(object sender, EventArgs e)
         {
             Ocp1Client client = (Ocp1Client) sender;
-            Ocp1Client tempClient;
 
-            if (activeClients.TryRemove(client.SessionId, out tempClient))
+            if (activeClients.TryRemove(client.SessionId, out _))
             {
                 LogVerbose(string.Format("Remote client {0} (Session ID {1}) is missing, server has shut down the connection", client.ClientEndPoint, client.SessionId));
 
