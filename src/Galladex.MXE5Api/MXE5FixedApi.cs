@@ -54,7 +54,7 @@ namespace Galladex.MXE5Api
 
             // Reused for every path below. Each path is assigned as the control's Role and is also
             // its key in the device tree.
-            string templ = "";
+            string rolePath = "";
 
             // Analog input gain and phantom power configuration
             for (int i = 0; i < 12; i++) 
@@ -66,24 +66,24 @@ namespace Galladex.MXE5Api
                 {
                     // The path index matches the array index, so analog inputs occupy device
                     // channels 0 to 11.
-                    templ = string.Format("fixed/gain_input/{0}", i);
+                    rolePath = string.Format("fixed/gain_input/{0}", i);
                     // The gateway and role are set before the control is added, so every entry in
                     // the tree already carries both.
                     AnalogGain[i].Control.Gateway = gateway;
-                    AnalogGain[i].Control.Role = templ;
-                    deviceTree.Add(templ, AnalogGain[i].Control);
-                    templ = string.Format("fixed/phantom_power_input/{0}", i);
+                    AnalogGain[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, AnalogGain[i].Control);
+                    rolePath = string.Format("fixed/phantom_power_input/{0}", i);
                     AnalogPhantom[i].Control.Gateway = gateway;
-                    AnalogPhantom[i].Control.Role = templ;
-                    deviceTree.Add(templ, AnalogPhantom[i].Control);
-                    templ = string.Format("dsp/overlay/input_pilot_detection/channel/{0}/bypass", i);
+                    AnalogPhantom[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, AnalogPhantom[i].Control);
+                    rolePath = string.Format("dsp/overlay/input_pilot_detection/channel/{0}/bypass", i);
                     AnalogPilotBypass[i].Control.Gateway = gateway;
-                    AnalogPilotBypass[i].Control.Role = templ;
-                    deviceTree.Add(templ, AnalogPilotBypass[i].Control);
-                    templ = string.Format("dsp/overlay/input_pilot_detection/channel/{0}/threshold_indication", i);
+                    AnalogPilotBypass[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, AnalogPilotBypass[i].Control);
+                    rolePath = string.Format("dsp/overlay/input_pilot_detection/channel/{0}/threshold_indication", i);
                     AnalogPilotDetection[i].Control.Gateway = gateway;
-                    AnalogPilotDetection[i].Control.Role = templ;
-                    deviceTree.Add(templ, AnalogPilotDetection[i].Control);
+                    AnalogPilotDetection[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, AnalogPilotDetection[i].Control);
                 }
             }
             // Dante pilot paths use device channels 16 to 39, which map to array slots 0 to 23.
@@ -95,14 +95,14 @@ namespace Galladex.MXE5Api
                 // be populated.
                 if (DantePilotBypass[i - 16] != null)
                 {
-                    templ = string.Format("dsp/overlay/input_pilot_detection/channel/{0}/bypass", i);
+                    rolePath = string.Format("dsp/overlay/input_pilot_detection/channel/{0}/bypass", i);
                     DantePilotBypass[i - 16].Control.Gateway = gateway;
-                    DantePilotBypass[i - 16].Control.Role = templ;
-                    deviceTree.Add(templ, DantePilotBypass[i - 16].Control);
-                    templ = string.Format("dsp/overlay/input_pilot_detection/channel/{0}/threshold_indication", i);
+                    DantePilotBypass[i - 16].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, DantePilotBypass[i - 16].Control);
+                    rolePath = string.Format("dsp/overlay/input_pilot_detection/channel/{0}/threshold_indication", i);
                     DantePilotDetection[i - 16].Control.Gateway = gateway;
-                    DantePilotDetection[i - 16].Control.Role = templ;
-                    deviceTree.Add(templ, DantePilotDetection[i - 16].Control);
+                    DantePilotDetection[i - 16].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, DantePilotDetection[i - 16].Control);
                 }
             }
 
@@ -113,18 +113,18 @@ namespace Galladex.MXE5Api
                 // index must also be populated.
                 if (DspInputTrim[i] != null)
                 {
-                    templ = string.Format("dsp/overlay/input_level/channel/{0}/level", i);
+                    rolePath = string.Format("dsp/overlay/input_level/channel/{0}/level", i);
                     DspInputTrim[i].Control.Gateway = gateway;
-                    DspInputTrim[i].Control.Role = templ;
-                    deviceTree.Add(templ, DspInputTrim[i].Control);
-                    templ = string.Format("dsp/overlay/input_level/channel/{0}/mute", i);
+                    DspInputTrim[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, DspInputTrim[i].Control);
+                    rolePath = string.Format("dsp/overlay/input_level/channel/{0}/mute", i);
                     DspInputMute[i].Control.Gateway = gateway;
-                    DspInputMute[i].Control.Role = templ;
-                    deviceTree.Add(templ, DspInputMute[i].Control);
-                    templ = string.Format("dsp/overlay/input_level/channel/{0}/polarity", i);
+                    DspInputMute[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, DspInputMute[i].Control);
+                    rolePath = string.Format("dsp/overlay/input_level/channel/{0}/polarity", i);
                     DspInputPolarity[i].Control.Gateway = gateway;
-                    DspInputPolarity[i].Control.Role = templ;
-                    deviceTree.Add(templ, DspInputPolarity[i].Control);
+                    DspInputPolarity[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, DspInputPolarity[i].Control);
                 }
             }
             for (int i = 0; i < 24; i++)
@@ -133,18 +133,18 @@ namespace Galladex.MXE5Api
                 // index must also be populated.
                 if (DspOutputLevel[i] != null)
                 {
-                    templ = string.Format("dsp/overlay/output_level/channel/{0}/level", i);
+                    rolePath = string.Format("dsp/overlay/output_level/channel/{0}/level", i);
                     DspOutputLevel[i].Control.Gateway = gateway;
-                    DspOutputLevel[i].Control.Role = templ;
-                    deviceTree.Add(templ, DspOutputLevel[i].Control);
-                    templ = string.Format("dsp/overlay/output_level/channel/{0}/mute", i);
+                    DspOutputLevel[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, DspOutputLevel[i].Control);
+                    rolePath = string.Format("dsp/overlay/output_level/channel/{0}/mute", i);
                     DspOutputMute[i].Control.Gateway = gateway;
-                    DspOutputMute[i].Control.Role = templ;
-                    deviceTree.Add(templ, DspOutputMute[i].Control);
-                    templ = string.Format("dsp/overlay/output_level/channel/{0}/polarity", i);
+                    DspOutputMute[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, DspOutputMute[i].Control);
+                    rolePath = string.Format("dsp/overlay/output_level/channel/{0}/polarity", i);
                     DspOutputPolarity[i].Control.Gateway = gateway;
-                    DspOutputPolarity[i].Control.Role = templ;
-                    deviceTree.Add(templ, DspOutputPolarity[i].Control);
+                    DspOutputPolarity[i].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, DspOutputPolarity[i].Control);
                 }
             }
 
@@ -154,17 +154,17 @@ namespace Galladex.MXE5Api
             {               
                 if (ZoneMixerMasterLevel[z] != null)
                 {
-                    templ = string.Format("dsp/overlay/zone_mixer/zone/{0}/level", z);
+                    rolePath = string.Format("dsp/overlay/zone_mixer/zone/{0}/level", z);
                     ZoneMixerMasterLevel[z].Control.Gateway = gateway;
-                    ZoneMixerMasterLevel[z].Control.Role = templ;
-                    deviceTree.Add(templ, ZoneMixerMasterLevel[z].Control);
+                    ZoneMixerMasterLevel[z].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, ZoneMixerMasterLevel[z].Control);
                 }
                 if (ZoneMixerMasterMute[z] != null)
                 {
-                    templ = string.Format("dsp/overlay/zone_mixer/zone/{0}/mute", z);
+                    rolePath = string.Format("dsp/overlay/zone_mixer/zone/{0}/mute", z);
                     ZoneMixerMasterMute[z].Control.Gateway = gateway;
-                    ZoneMixerMasterMute[z].Control.Role = templ;
-                    deviceTree.Add(templ, ZoneMixerMasterMute[z].Control);
+                    ZoneMixerMasterMute[z].Control.Role = rolePath;
+                    deviceTree.Add(rolePath, ZoneMixerMasterMute[z].Control);
                 }
 
                 // Each zone has 8 buses, and each bus has separate left and right controls. The
@@ -173,31 +173,31 @@ namespace Galladex.MXE5Api
                 {
                     if (ZoneMixerBusLevelLeft[z, b] != null)
                     {
-                        templ = string.Format("dsp/overlay/zone_mixer/zone/{0}/bus/{1}/mono_or_left/level", z, b);
+                        rolePath = string.Format("dsp/overlay/zone_mixer/zone/{0}/bus/{1}/mono_or_left/level", z, b);
                         ZoneMixerBusLevelLeft[z, b].Control.Gateway = gateway;
-                        ZoneMixerBusLevelLeft[z, b].Control.Role = templ;
-                        deviceTree.Add(templ, ZoneMixerBusLevelLeft[z, b].Control);
+                        ZoneMixerBusLevelLeft[z, b].Control.Role = rolePath;
+                        deviceTree.Add(rolePath, ZoneMixerBusLevelLeft[z, b].Control);
                     }
                     if (ZoneMixerBusMuteLeft[z, b] != null)
                     {
-                        templ = string.Format("dsp/overlay/zone_mixer/zone/{0}/bus/{1}/mono_or_left/mute", z, b);
+                        rolePath = string.Format("dsp/overlay/zone_mixer/zone/{0}/bus/{1}/mono_or_left/mute", z, b);
                         ZoneMixerBusMuteLeft[z, b].Control.Gateway = gateway;
-                        ZoneMixerBusMuteLeft[z, b].Control.Role = templ;
-                        deviceTree.Add(templ, ZoneMixerBusMuteLeft[z, b].Control);
+                        ZoneMixerBusMuteLeft[z, b].Control.Role = rolePath;
+                        deviceTree.Add(rolePath, ZoneMixerBusMuteLeft[z, b].Control);
                     }
                     if (ZoneMixerBusLevelRight[z, b] != null)
                     {
-                        templ = string.Format("dsp/overlay/zone_mixer/zone/{0}/bus/{1}/right/level", z, b);
+                        rolePath = string.Format("dsp/overlay/zone_mixer/zone/{0}/bus/{1}/right/level", z, b);
                         ZoneMixerBusLevelRight[z, b].Control.Gateway = gateway;
-                        ZoneMixerBusLevelRight[z, b].Control.Role = templ;
-                        deviceTree.Add(templ, ZoneMixerBusLevelRight[z, b].Control);
+                        ZoneMixerBusLevelRight[z, b].Control.Role = rolePath;
+                        deviceTree.Add(rolePath, ZoneMixerBusLevelRight[z, b].Control);
                     }
                     if (ZoneMixerBusMuteRight[z, b] != null)
                     {
-                        templ = string.Format("dsp/overlay/zone_mixer/zone/{0}/bus/{1}/right/mute", z, b);
+                        rolePath = string.Format("dsp/overlay/zone_mixer/zone/{0}/bus/{1}/right/mute", z, b);
                         ZoneMixerBusMuteRight[z, b].Control.Gateway = gateway;
-                        ZoneMixerBusMuteRight[z, b].Control.Role = templ;
-                        deviceTree.Add(templ, ZoneMixerBusMuteRight[z, b].Control);
+                        ZoneMixerBusMuteRight[z, b].Control.Role = rolePath;
+                        deviceTree.Add(rolePath, ZoneMixerBusMuteRight[z, b].Control);
                     }
                 }
                 // Each zone has 26 inputs. Input indices here are positions within the zone mixer
@@ -206,25 +206,25 @@ namespace Galladex.MXE5Api
                 {
                     if(ZoneMixerInputLevel[z, i] != null)
                     {
-                        templ = String.Format("dsp/overlay/zone_mixer/zone/{0}/input/{1}/level", z, i);
+                        rolePath = String.Format("dsp/overlay/zone_mixer/zone/{0}/input/{1}/level", z, i);
                         ZoneMixerInputLevel[z, i].Control.Gateway = gateway;
-                        ZoneMixerInputLevel[z, i].Control.Role = templ;
-                        deviceTree.Add(templ, ZoneMixerInputLevel[z, i].Control);
+                        ZoneMixerInputLevel[z, i].Control.Role = rolePath;
+                        deviceTree.Add(rolePath, ZoneMixerInputLevel[z, i].Control);
                     }
                     if (ZoneMixerInputMute[z,i] != null)
                     {
-                        templ = String.Format("dsp/overlay/zone_mixer/zone/{0}/input/{1}/mute", z, i);
+                        rolePath = String.Format("dsp/overlay/zone_mixer/zone/{0}/input/{1}/mute", z, i);
                         ZoneMixerInputMute[z, i].Control.Gateway = gateway;
-                        ZoneMixerInputMute[z, i].Control.Role = templ;
-                        deviceTree.Add(templ, ZoneMixerInputMute[z, i].Control);
+                        ZoneMixerInputMute[z, i].Control.Role = rolePath;
+                        deviceTree.Add(rolePath, ZoneMixerInputMute[z, i].Control);
                     }
                     if (ZoneMixerInputPan[z,i] != null)
                     {
                         // Pan is registered under the pan_balance path, not a pan path.
-                        templ = String.Format("dsp/overlay/zone_mixer/zone/{0}/input/{1}/pan_balance", z, i);
+                        rolePath = String.Format("dsp/overlay/zone_mixer/zone/{0}/input/{1}/pan_balance", z, i);
                         ZoneMixerInputPan[z, i].Control.Gateway = gateway;
-                        ZoneMixerInputPan[z, i].Control.Role = templ;
-                        deviceTree.Add(templ, ZoneMixerInputPan[z, i].Control);
+                        ZoneMixerInputPan[z, i].Control.Role = rolePath;
+                        deviceTree.Add(rolePath, ZoneMixerInputPan[z, i].Control);
                     }
                 }
             }
