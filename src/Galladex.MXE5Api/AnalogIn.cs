@@ -98,7 +98,7 @@ namespace Galladex.MXE5Api
             // BlockID is one-based here and converted to the zero-based array index below.
             if (blockID < 1 || blockID > 12)
             {
-                LogWarning(string.Format("MXE5 Analog Input Control error: Block ID {0} is invalid, must be between 1 and {1}", blockID, (ushort)12));
+                LogWarning(string.Format("MXE5 Analog Input Control error: Block ID {0} is invalid, must be between 1 and {1}", blockID, 12));
                 return;
             }
 

@@ -38,6 +38,6 @@ namespace Galladex.MXE5Api
 		/// Contains the class identification designating the OmneoDanteMediaClock object class and version.
 		/// </summary>
 		public static readonly OcaClassIdentification ClassIdentification =
-			new OcaClassIdentification("1.2.6.65535.0.7236.1", (UInt16)2);
+			new OcaClassIdentification("1.2.6.65535.0.7236.1", 2);
 	}
 }

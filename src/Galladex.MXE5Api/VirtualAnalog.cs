@@ -80,7 +80,7 @@ namespace Galladex.MXE5Api
             // Validate controller and block ID
             if (blockID < 1 || blockID > 100)
             {
-                LogWarning($"MXE5 Virtual Analog Control error: Block ID {blockID} is invalid, must be between 1 and {(ushort)100}");
+                LogWarning($"MXE5 Virtual Analog Control error: Block ID {blockID} is invalid, must be between 1 and {100}");
                 return;
             }
 

@@ -41,8 +41,8 @@ namespace Galladex.MXE5Api
             if (controller == null) { LogWarning(string.Format("MXE5 Mixer Zone Bus Control error: Controller with ID {0} does not exist.", controllerID)); return; }
             // Zones run from 1 to 24 and buses from 1 to 8, which is the valid index range of the
             // controller's zone and bus arrays.
-            if (zoneID < 1 || zoneID > 24) { LogWarning(string.Format("MXE5 Mixer Zone Bus Control error: Zone ID {0} is invalid, must be between 1 and {1}", zoneID, (ushort)24)); return; }
-            if (busID < 1 || busID > 8) { LogWarning(string.Format("MXE5 Mixer Zone Bus Control error: Bus ID {0} is invalid, must be between 1 and {1}", busID, (ushort)8)); return; }
+            if (zoneID < 1 || zoneID > 24) { LogWarning(string.Format("MXE5 Mixer Zone Bus Control error: Zone ID {0} is invalid, must be between 1 and {1}", zoneID, 24)); return; }
+            if (busID < 1 || busID > 8) { LogWarning(string.Format("MXE5 Mixer Zone Bus Control error: Bus ID {0} is invalid, must be between 1 and {1}", busID, 8)); return; }
 
             // Converts to 0-based indexes for the controller arrays. For example, zone 1 and bus 3
             // become ZoneID 0 and BusID 2. The properties then hold the 0-based values, not the
