@@ -319,7 +319,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		Init(this, 5, 1, 1, 2);
 		// The arguments are definition level 5, property index 2, getter method 3 and no setter
 		// (0), which makes the value read-only from this side.
-		maxLenProp = new OcaPropertySync<Minonia.AES70.OcaCore.ControlDatatypes.OcaUInt16>(this, "MaxLen", 5, 2, 3, 0);
+		maxLenProp = new OcaPropertySync<Minonia.AES70.OcaCore.ControlDatatypes.OcaUInt16>(this, "MaxLen", DefLevel, 2, 3, 0);
 		maxLenProp.ValueChanged += (s, e) => OnMaxLenChanged();
 		if (handler != null)
 			SettingChanged += handler;

@@ -81,11 +81,11 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public OcaBitstringSensor(IOcpGateway gateway, System.EventHandler handler = null) : this(gateway, 0, handler) { }
 
         // OcBitstringSensor methods
-        private readonly OcaMethodID getNtBitsMthdId = new OcaMethodID(5, 1);
+        private readonly OcaMethodID getNtBitsMthdId = new OcaMethodID(DefLevel, 1);
         /// <summary>
         /// Method IDs on level 5; the getter for the bitstring itself is set up by Init below.
         /// </summary>
-        private readonly OcaMethodID getBitMthdId = new OcaMethodID(5, 2);
+        private readonly OcaMethodID getBitMthdId = new OcaMethodID(DefLevel, 2);
 
         #region Constructors
 

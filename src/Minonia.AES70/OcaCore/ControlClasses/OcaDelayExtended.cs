@@ -18,9 +18,9 @@ namespace Minonia.AES70.OcaCore.ControlClasses
     {
       ClassName = "OcaDelayExtended";
       ObjectNumber.Value = oNo;
-      // Level 5 matches DefLevel and the method IDs used here; 1 and 2 follow the AES70
+      // DefLevel (5) is also the level of the method IDs used here; 1 and 2 follow the AES70
       // getter/setter numbering for this property.
-      delayValueProp = new OcaValuePropertySync<OcaDelayValue>(this, "DelayValue", 5, 1, 1, 2);
+      delayValueProp = new OcaValuePropertySync<OcaDelayValue>(this, "DelayValue", DefLevel, 1, 1, 2);
     }
 
     public OcaDelayValue DelayValue => delayValueProp.CurrentValue;
@@ -32,7 +32,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 
     public float MaxValue => delayValueProp.MaxValue.DelayValue;
 
-    private OcaMethodID getDelayValueConvertedMethodID = new OcaMethodID(5, 3);
+    private OcaMethodID getDelayValueConvertedMethodID = new OcaMethodID(DefLevel, 3);
 
     /// <summary>
     /// Handlers attach directly to the property sync object, so they fire whenever it updates

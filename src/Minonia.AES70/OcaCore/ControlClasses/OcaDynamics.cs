@@ -756,7 +756,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		/// <summary>
 		/// The method index 27 follows Slope's pair 25 and 26 in the constructor numbering.
 		/// </summary>
-		private readonly OcaMethodID setMultipleMethodID = new OcaMethodID((ushort)4, (ushort)27);
+		private readonly OcaMethodID setMultipleMethodID = new OcaMethodID(DefLevel, 27);
 
         #endregion
 
@@ -778,26 +778,26 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			ObjectNumber.Value = ONo;
 
 			// OcaDynamics properties, per clause 14.4.2.3.
-			this.triggerProp = new OcaPropertySync<OcaBoolean>(this, "Triggered", 4, 1, 1, 0);
-			// Each property is built with the level 4, its property index, and then a pair of
+			this.triggerProp = new OcaPropertySync<OcaBoolean>(this, "Triggered", DefLevel, 1, 1, 0);
+			// Each property is built with DefLevel, its property index, and then a pair of
 			// numbers. The pairs run in sequence after one another. The Get and Set methods,
 			// events and SetMultiple all go through these objects.
-			this.dynamicGainProp = new OcaValuePropertySync<OcaDB>(this, "DynamicGain", 4, 2, 2, 2);
-			this.functionProp = new OcaPropertySync<OcaEnumItem>(this, "Function", 4, 3, 3, 4);
-			this.ratioProp = new OcaValuePropertySync<OcaFloat32>(this, "Ratio", 4, 4, 5, 6);
-			this.thresholdProp = new OcaValuePropertySync<OcaDBr, OcaDBz>(this, "Threshold", 4, 5, 7, 8);
-			this.thresholdPresentationUnitsProp = new OcaPropertySync<OcaEnumItem>(this, "ThresholdPresentationUnits", 4, 6, 9, 10);
-			this.detectorLawProp = new OcaPropertySync<OcaEnumItem>(this, "DetectorLaw", 4, 7, 11, 12);
-			this.attackTimeProp = new OcaValuePropertySync<OcaTimeInterval>(this, "AttackTime", 4, 8, 13, 14);
-			this.releaseTimeProp = new OcaValuePropertySync<OcaTimeInterval>(this, "ReleaseTime", 4, 9, 15, 16);
-			this.holdTimeProp = new OcaValuePropertySync<OcaTimeInterval>(this, "HoldTime", 4, 10, 17, 18);
+			this.dynamicGainProp = new OcaValuePropertySync<OcaDB>(this, "DynamicGain", DefLevel, 2, 2, 2);
+			this.functionProp = new OcaPropertySync<OcaEnumItem>(this, "Function", DefLevel, 3, 3, 4);
+			this.ratioProp = new OcaValuePropertySync<OcaFloat32>(this, "Ratio", DefLevel, 4, 5, 6);
+			this.thresholdProp = new OcaValuePropertySync<OcaDBr, OcaDBz>(this, "Threshold", DefLevel, 5, 7, 8);
+			this.thresholdPresentationUnitsProp = new OcaPropertySync<OcaEnumItem>(this, "ThresholdPresentationUnits", DefLevel, 6, 9, 10);
+			this.detectorLawProp = new OcaPropertySync<OcaEnumItem>(this, "DetectorLaw", DefLevel, 7, 11, 12);
+			this.attackTimeProp = new OcaValuePropertySync<OcaTimeInterval>(this, "AttackTime", DefLevel, 8, 13, 14);
+			this.releaseTimeProp = new OcaValuePropertySync<OcaTimeInterval>(this, "ReleaseTime", DefLevel, 9, 15, 16);
+			this.holdTimeProp = new OcaValuePropertySync<OcaTimeInterval>(this, "HoldTime", DefLevel, 10, 17, 18);
 			// The ceiling takes the pair 21 and 22 and the floor takes 19 and 20, so these two do
 			// not follow the property index order. Keep each pair with its own property when
 			// editing.
-			this.dynamicGainCeilingProp = new OcaValuePropertySync<OcaDB>(this, "DynamicCeiling", 4, 11, 21, 22);
-			this.dynamicGainFloorProp = new OcaValuePropertySync<OcaDB>(this, "DynamicFloor", 4, 12, 19, 20);
-			this.kneeParameterProp = new OcaValuePropertySync<OcaFloat32>(this, "KneeParameter", 4, 13, 23, 24);
-			this.slopeProp = new OcaValuePropertySync<OcaFloat32>(this, "Slope", 4, 14, 25, 26);
+			this.dynamicGainCeilingProp = new OcaValuePropertySync<OcaDB>(this, "DynamicCeiling", DefLevel, 11, 21, 22);
+			this.dynamicGainFloorProp = new OcaValuePropertySync<OcaDB>(this, "DynamicFloor", DefLevel, 12, 19, 20);
+			this.kneeParameterProp = new OcaValuePropertySync<OcaFloat32>(this, "KneeParameter", DefLevel, 13, 23, 24);
+			this.slopeProp = new OcaValuePropertySync<OcaFloat32>(this, "Slope", DefLevel, 14, 25, 26);
 		}
 
 		#region Device-Application Boundary

@@ -437,7 +437,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             GetDynamicGainCeiling().SafeFireAndForget(ex => LogException(ex.ToString()));
         }
 
-        private readonly OcaMethodID setMultipleMethodID = new OcaMethodID(4, 13);
+        private readonly OcaMethodID setMultipleMethodID = new OcaMethodID(DefLevel, 13);
 
 
 

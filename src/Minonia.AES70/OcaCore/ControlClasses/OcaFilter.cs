@@ -339,7 +339,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// Method index 11 in level 4 follows the getter and setter pairs 1 through 10 that the
         /// property syncs use in the constructor.
         /// </summary>
-        readonly OcaMethodID setMultipleMethodID = new OcaMethodID(4, 11);
+        readonly OcaMethodID setMultipleMethodID = new OcaMethodID(DefLevel, 11);
         /// <summary>
         /// Sets one or more of the values of classical filter class properties. Values to set are defined in the Value
         /// array of the method. The Mask structure reference parameter is used to set filter parameter number and the

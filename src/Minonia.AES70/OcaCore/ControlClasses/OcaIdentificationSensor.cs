@@ -37,7 +37,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		/// and remove so the subscription manager can match them.
 		/// </summary>
 		private readonly OcaEventID identifyChangedEventId = new OcaEventID(4, 1);
-		private readonly OcaMethodID handleIdentifyChangedMethodId = new OcaMethodID(4, 1);
+		private readonly OcaMethodID handleIdentifyChangedMethodId = new OcaMethodID(DefLevel, 1);
 
 		/// <summary>
 		/// Constructs a new instance of the OCA Control Class OcaIdentificationSensor.

@@ -31,11 +31,11 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             ClassName                   = nameof(OcaMediaClock3);
             ObjectNumber.Value          = ONo;
-            availabilityProp            = new OcaPropertySync<OcaEnumItem>(this, nameof(Availability)   , 3, 1, 1, 2);
+            availabilityProp            = new OcaPropertySync<OcaEnumItem>(this, nameof(Availability)   , DefLevel, 1, 1, 2);
             timeSourceONoProp           = new OcaPropertySync<OcaONo>     (this, nameof(TimeSourceONo)  , 3, 2, 0, 0);
             offsetProp                  = new OcaPropertySync<OcaTimePTP> (this, nameof(Offset)         , 3, 3, 5, 6);
-            currentRateProp             = new OcaPropertySync<OcaMediaClockRate>(this, nameof(CurrentRate)    , 3, 4, 3, 4);
-            supportedRatesProp          = new OcaPropertySync<OcaMap<OcaONo, OcaList<OcaMediaClockRate>>>(this, nameof(SupportedRates) , 3, 5, 7, 0);
+            currentRateProp             = new OcaPropertySync<OcaMediaClockRate>(this, nameof(CurrentRate)    , DefLevel, 4, 3, 4);
+            supportedRatesProp          = new OcaPropertySync<OcaMap<OcaONo, OcaList<OcaMediaClockRate>>>(this, nameof(SupportedRates) , DefLevel, 5, 7, 0);
         }
 
         //- Properties ---------------------------------------------------------

@@ -118,12 +118,12 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Ocp1 method ID for GetPositionName method.
         /// </summary>
-        private OcaMethodID getPositionNameMethodID = new OcaMethodID(4, 3);
+        private OcaMethodID getPositionNameMethodID = new OcaMethodID(DefLevel, 3);
 
         /// <summary>
         /// Ocp1 method ID for SetPositionName method.
         /// </summary>
-        private OcaMethodID setPositionNameMethodID = new OcaMethodID(4, 4);
+        private OcaMethodID setPositionNameMethodID = new OcaMethodID(DefLevel, 4);
 
         /// <summary>
         /// The PositionEnable Property field.
@@ -138,12 +138,12 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Ocp1 method ID for GetPositionEnabled method.
         /// </summary>
-        private OcaMethodID getPositionEnabledMethodID = new OcaMethodID(4, 7);
+        private OcaMethodID getPositionEnabledMethodID = new OcaMethodID(DefLevel, 7);
 
         /// <summary>
         /// Ocp1 method ID for SetPositionEnabled method.
         /// </summary>
-        private OcaMethodID setPositionEnabledMethodID = new OcaMethodID(4, 8);
+        private OcaMethodID setPositionEnabledMethodID = new OcaMethodID(DefLevel, 8);
         #endregion
 
         #region Constructors

@@ -23,11 +23,11 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// Port commands are called by method ID on this level rather than through a property
         /// getter or setter, because they take arguments.
         /// </summary>
-        private OcaMethodID addPortMethodID = new OcaMethodID(((ushort)2), ((ushort)3));
-        private OcaMethodID deletePortMethodID = new OcaMethodID(((ushort)2), ((ushort)4));
-        private OcaMethodID getPortNameMethodID = new OcaMethodID(((ushort)2), ((ushort)6));
-        private OcaMethodID setPortNameMethodID = new OcaMethodID(((ushort)2), ((ushort)7));
-        private OcaMethodID getPathMethodID = new OcaMethodID(((ushort)2), ((ushort)13));
+        private OcaMethodID addPortMethodID = new OcaMethodID(DefLevel, 3);
+        private OcaMethodID deletePortMethodID = new OcaMethodID(DefLevel, 4);
+        private OcaMethodID getPortNameMethodID = new OcaMethodID(DefLevel, 6);
+        private OcaMethodID setPortNameMethodID = new OcaMethodID(DefLevel, 7);
+        private OcaMethodID getPathMethodID = new OcaMethodID(DefLevel, 13);
 
         private OcaPropertySync<OcaBoolean> enabledProp;
         private OcaPropertySync<OcaList<OcaPort>> portsProp;
