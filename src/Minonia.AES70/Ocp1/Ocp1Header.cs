@@ -55,7 +55,7 @@ namespace Minonia.AES70.Ocp1
             get => messageCount.Value;
             set => messageCount.Value = (ushort)value;
         }
-        private OcaUInt8 SYNC_VAL = new OcaUInt8((byte)0x3B);
+        private OcaUInt8 SYNC_VAL = new OcaUInt8(0x3B);
 
         public Ocp1Header()
         {

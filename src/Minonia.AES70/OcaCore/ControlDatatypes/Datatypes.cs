@@ -344,7 +344,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
                 }
 
                 // Create the list
-                List<OcaUInt16> tmpFields = new List<OcaUInt16>((int)classIDFieldsCount.Value);
+                List<OcaUInt16> tmpFields = new List<OcaUInt16>(classIDFieldsCount.Value);
 
                 // Decode the ClassID fields...
                 for (int i = 0; i < classIDFieldsCount.Value; i++)

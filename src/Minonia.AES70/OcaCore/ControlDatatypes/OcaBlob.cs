@@ -57,9 +57,9 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             var offset = startIndex + DataSize.EncodedSize;
             // Bounds are checked before the copy so that a truncated buffer raises
             // ArgumentException.
-            if (offset < 0 || offset > data.Length || (int) DataSize.Value > data.Length - offset)
+            if (offset < 0 || offset > data.Length || DataSize.Value > data.Length - offset)
                 throw new ArgumentException("Buffer is shorter than the encoded blob length.", nameof(data));
-            Data = Utilities.Codec.ToByteArray(data, offset, (int) DataSize.Value);
+            Data = Utilities.Codec.ToByteArray(data, offset, DataSize.Value);
         }
 
     }
