@@ -329,8 +329,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 	{
 		get
 		{
-			// This reads nv, which the OcaBasicActuator path populates, and not settingProp.
-			return nv.CurrentValue.Value;
+			// This reads settingProp, which the OcaBasicActuator path populates.
+			return settingProp.CurrentValue.Value;
 		}
 	}
 
@@ -338,15 +338,15 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 	{
 		// Same pattern as the numeric variants: await the device, log the reply, return status
 		// with the cached string.
-		Minonia.AES70.Ocp1.OcaStatus response = await nv.GetValueAsync().ConfigureAwait(false);
-		LogResponse(response, nv.ToString(), "GetSetting");
+		Minonia.AES70.Ocp1.OcaStatus response = await settingProp.GetValueAsync().ConfigureAwait(false);
+		LogResponse(response, settingProp.ToString(), "GetSetting");
 		return (response, Setting);
 	}
 
 	public async Task<(Minonia.AES70.Ocp1.OcaStatus status, string Setting)> SetSetting(string value)
 	{
-		Minonia.AES70.Ocp1.OcaStatus response = await nv.SetValueAsync(new Minonia.AES70.OcaCore.ControlDatatypes.OcaString(value)).ConfigureAwait(false);
-		LogResponse(response, nv.ToString(), "SetSetting");
+		Minonia.AES70.Ocp1.OcaStatus response = await settingProp.SetValueAsync(new Minonia.AES70.OcaCore.ControlDatatypes.OcaString(value)).ConfigureAwait(false);
+		LogResponse(response, settingProp.ToString(), "SetSetting");
 		return (response, Setting);
 	}
 

@@ -19,14 +19,14 @@ namespace Minonia.AES70.OcaCore.ControlClasses
     public abstract class OcaActuator<T> : OcaActuator where T : Minonia.AES70.OcaCore.ControlDatatypes.OcaDatatypesBase
     {
         /// <summary>
-        /// nv is created only by Init; members that use it before Init runs will see null.
+        /// settingProp is created only by Init; members that use it before Init runs will see null.
         /// </summary>
-        protected OcaPropertySync<T> nv;
+        protected OcaPropertySync<T> settingProp;
 
         /// <summary>
-        /// This reports the state of nv only.
+        /// This reports the state of settingProp only.
         /// </summary>
-        public bool IsInitialized => nv.IsInitialized;
+        public bool IsInitialized => settingProp.IsInitialized;
 
         /// <summary>
         /// Easy-to-use wrapper around the IOcpGateway object's API
@@ -41,7 +41,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// </summary>
         protected virtual void Init(OcaRoot parent, ushort defLevel, ushort propertyIndex = 1, ushort getterMethodIndex = 1, ushort setterMethodIndex = 2)
         {
-            nv = new OcaPropertySync<T>(parent,"Setting", defLevel, propertyIndex, getterMethodIndex, setterMethodIndex);
+            settingProp = new OcaPropertySync<T>(parent,"Setting", defLevel, propertyIndex, getterMethodIndex, setterMethodIndex);
         }
 
         /// <summary>
@@ -51,8 +51,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // Subscriptions are serialized on the shared OcaRoot.eventLock, the same lock the
             // raise paths use when copying delegates.
-            add { lock (OcaRoot.eventLock) { nv.ValueChanged += value; } }
-            remove { lock (OcaRoot.eventLock) { nv.ValueChanged -= value; } }
+            add { lock (OcaRoot.eventLock) { settingProp.ValueChanged += value; } }
+            remove { lock (OcaRoot.eventLock) { settingProp.ValueChanged -= value; } }
         }
 
         /// <summary>
@@ -63,13 +63,17 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // This updates the local property from outside the request path; no request is sent to
             // the device from here.
-            nv.AssignValue(value);
+            settingProp.AssignValue(value);
         }
     }
 
     public abstract class OcaValueActuator<T> : OcaActuator<T> where T : Minonia.AES70.OcaCore.ControlDatatypes.OcaValueTypeBase
     {
-        protected OcaValuePropertySync<T> settingProp;
+        /// <summary>
+        /// Hides the base field; Init sets both, so the inherited IsInitialized, AssignValue and
+        /// SettingChanged reach it.
+        /// </summary>
+        protected new OcaValuePropertySync<T> settingProp;
 
         /// <summary>
         /// Easy-to-use wrapper around the IOcpGateway object's API
@@ -80,9 +84,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         
         protected override void Init(OcaRoot parent, ushort defLevel, ushort propertyIndex = 1, ushort getterMethodIndex = 1, ushort setterMethodIndex = 2)
         {
-            // settingProp also stands as nv, so the inherited IsInitialized, AssignValue and
-            // SettingChanged reach it.
-            nv = settingProp = new OcaValuePropertySync<T>(parent, "Setting", defLevel, propertyIndex, getterMethodIndex, setterMethodIndex);
+            base.settingProp = settingProp = new OcaValuePropertySync<T>(parent, "Setting", defLevel, propertyIndex, getterMethodIndex, setterMethodIndex);
         }
         
         /// <summary>

@@ -22,7 +22,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Gets the current state to our internal variable ("Active").
         /// </summary>
-        public bool Active => nv.CurrentValue.Value;
+        public bool Active => settingProp.CurrentValue.Value;
         /// <summary>
         /// Constructs the OcaIdentificationActuator object with default values.
         /// </summary>
@@ -71,8 +71,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // The event forwards to the cached property's change event under the shared event
             // lock.
-            add { lock (OcaRoot.eventLock) { nv.ValueChanged += value; } }
-            remove { lock (OcaRoot.eventLock) { nv.ValueChanged -= value; } }
+            add { lock (OcaRoot.eventLock) { settingProp.ValueChanged += value; } }
+            remove { lock (OcaRoot.eventLock) { settingProp.ValueChanged -= value; } }
         }
         /// <summary>
         /// Sends a request to a remote AES70 device to return the status of the "Active" property.
@@ -81,8 +81,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // Active is read back from the cache after the reply, so a failed request returns the
             // previous state together with the failure status.
-            var response = await nv.GetValueAsync().ConfigureAwait(false);
-            LogResponse(response, nv.ToString(), nameof(GetActive));
+            var response = await settingProp.GetValueAsync().ConfigureAwait(false);
+            LogResponse(response, settingProp.ToString(), nameof(GetActive));
             return (response, Active);
         }
         /// <summary>
@@ -92,8 +92,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public async Task<(OcaStatus response, bool active)> SetActive(bool active)
         {
             // No range check is done because a boolean has no range to clamp.
-            var response = await nv.SetValueAsync(new OcaBoolean(active)).ConfigureAwait(false);
-            LogResponse(response, nv.ToString(), nameof(SetActive));
+            var response = await settingProp.SetValueAsync(new OcaBoolean(active)).ConfigureAwait(false);
+            LogResponse(response, settingProp.ToString(), nameof(SetActive));
             return (response, Active);
         }
         /// <summary>

@@ -22,11 +22,11 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Gets the current state to our internal variable ("State").
         /// </summary>
-        public OcaMuteState State => (OcaMuteState) nv.CurrentValue.Value;
+        public OcaMuteState State => (OcaMuteState) settingProp.CurrentValue.Value;
         /// <summary>
         /// Gets a description of the current state to our internal variable ("State").
         /// </summary>
-        public string StateDescription => ((OcaMuteState) (int) nv.CurrentValue.Value).GetDescription();
+        public string StateDescription => ((OcaMuteState) (int) settingProp.CurrentValue.Value).GetDescription();
         /// <summary>
         /// Constructs the OcaMute object with default values.
         /// </summary>
@@ -75,8 +75,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // Subscriptions go straight to the cached property's event, guarded by the lock shared
             // across all control objects.
-            add { lock (OcaRoot.eventLock) { nv.ValueChanged += value; } }
-            remove { lock (OcaRoot.eventLock) { nv.ValueChanged -= value; } }
+            add { lock (OcaRoot.eventLock) { settingProp.ValueChanged += value; } }
+            remove { lock (OcaRoot.eventLock) { settingProp.ValueChanged -= value; } }
         }
 
         /// <summary>
@@ -86,8 +86,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // The log line shows the description of the cached state after the reply, which is the
             // old state if the request failed.
-            var response = await nv.GetValueAsync().ConfigureAwait(false);
-            LogResponse(response, $"[{nv.Name}:{StateDescription}]", nameof(GetState));
+            var response = await settingProp.GetValueAsync().ConfigureAwait(false);
+            LogResponse(response, $"[{settingProp.Name}:{StateDescription}]", nameof(GetState));
             return (response, State);
         }
 
@@ -105,7 +105,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // The enum is narrowed to a byte because the wire type is an enum item; a state value
             // above 255 would be truncated.
-            var response = await nv.SetValueAsync(new OcaEnumItem((byte) state)).ConfigureAwait(false);
+            var response = await settingProp.SetValueAsync(new OcaEnumItem((byte) state)).ConfigureAwait(false);
             // The logged description comes from the cache after the reply, not from the requested
             // state.
             LogResponse(response, $"[{nameof(State)}:{StateDescription}]", nameof(SetState));
@@ -140,6 +140,6 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// Assigns the cached value to the specified parameters.
         /// </summary>
         /// <param name="state">Mute state to assign.</param>
-        public void AssignValue(OcaMuteState state) => nv.AssignValue(new OcaEnumItem((byte) state));
+        public void AssignValue(OcaMuteState state) => settingProp.AssignValue(new OcaEnumItem((byte) state));
     }
 }

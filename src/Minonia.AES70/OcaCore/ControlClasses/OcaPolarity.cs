@@ -17,11 +17,11 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Get the current state (Inverted or not Inverted) of this actuator.
         /// </summary>
-        public OcaPolarityState State => (OcaPolarityState) nv.CurrentValue.Value;
+        public OcaPolarityState State => (OcaPolarityState) settingProp.CurrentValue.Value;
         /// <summary>
         /// Get a description of the current state (Inverted or not Inverted) of this actuator.
         /// </summary>
-        public string StateDescription => ((OcaPolarityState) (int) nv.CurrentValue.Value).GetDescription();
+        public string StateDescription => ((OcaPolarityState) (int) settingProp.CurrentValue.Value).GetDescription();
 
         /// <summary>
         /// Constructs a new OcaPolarity object with default values
@@ -70,8 +70,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // The event forwards to the cached property's change event under the shared event
             // lock.
-            add { lock (OcaRoot.eventLock) { nv.ValueChanged += value; } }
-            remove { lock (OcaRoot.eventLock) { nv.ValueChanged -= value; } }
+            add { lock (OcaRoot.eventLock) { settingProp.ValueChanged += value; } }
+            remove { lock (OcaRoot.eventLock) { settingProp.ValueChanged -= value; } }
         }
 
         /// <summary>
@@ -79,10 +79,10 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// </summary>
         public async Task<(OcaStatus response, OcaPolarityState value)> GetState()
         {
-            var response = await nv.GetValueAsync().ConfigureAwait(false);
+            var response = await settingProp.GetValueAsync().ConfigureAwait(false);
             // The description is taken from the cache after the reply, so a failed request logs
             // the prior state.
-            LogResponse(response, $"[{nv.Name}:{StateDescription}]", nameof(GetState));
+            LogResponse(response, $"[{settingProp.Name}:{StateDescription}]", nameof(GetState));
             return (response, State);
         }
         /// <summary>
@@ -98,8 +98,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public async Task<(OcaStatus response, OcaPolarityState value)> SetState(OcaPolarityState state)
         {
             // The state is narrowed to a byte to fit the enum item wire type.
-            var response = await nv.SetValueAsync(new OcaEnumItem((byte) state)).ConfigureAwait(false);
-            LogResponse(response, $"[{nv.Name}:{StateDescription}]", nameof(SetState));
+            var response = await settingProp.SetValueAsync(new OcaEnumItem((byte) state)).ConfigureAwait(false);
+            LogResponse(response, $"[{settingProp.Name}:{StateDescription}]", nameof(SetState));
             return (response, State);
         }
         /// <summary>
@@ -127,6 +127,6 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// Assigns the cached value to the specified parameters.
         /// </summary>
         /// <param name="state">State to assign.</param>
-        public void AssignValue(OcaPolarityState state) => nv.AssignValue(new OcaEnumItem((byte) state));
+        public void AssignValue(OcaPolarityState state) => settingProp.AssignValue(new OcaEnumItem((byte) state));
     }
 }

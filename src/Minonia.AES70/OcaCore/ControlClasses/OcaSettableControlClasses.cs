@@ -81,23 +81,23 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         #endregion Constructors
 
         #region Properties
-        public UInt16 NrBits { get { return nv.CurrentValue.NrBits.Value; } }
+        public UInt16 NrBits { get { return settingProp.CurrentValue.NrBits.Value; } }
 
         public async Task<(OcaStatus, UInt16)> GetNrBits()
         {
             // The bit count is read from the command reply, but the log prints NrBits from the
             // cached value, which this call does not update.
-            var response = await nv.ExecuteCommand<OcaUInt16>(getNtBitsMethodId).ConfigureAwait(false);
+            var response = await settingProp.ExecuteCommand<OcaUInt16>(getNtBitsMethodId).ConfigureAwait(false);
             LogResponse(response.Item1, $"[NrBits:{NrBits}]");
             // Returns the count from the reply, not the cached NrBits.
             return (response.Item1, response.Item2.Value);
         }
 
-        public byte[] Bitstring { get { return nv.CurrentValue.Bitstring; } }
+        public byte[] Bitstring { get { return settingProp.CurrentValue.Bitstring; } }
 
         public async Task<(OcaStatus, byte[])> GetBitstring()
         {
-            var response = await nv.GetValueAsync().ConfigureAwait(false);
+            var response = await settingProp.GetValueAsync().ConfigureAwait(false);
             // An interpolated byte array prints its type name, not its contents.
             LogResponse(response, $"[Bitstring:{Bitstring}]");
             return (response, Bitstring);
@@ -107,7 +107,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // The returned array is the cached value after the call, so on failure it still holds
             // the previous bitstring.
-            var response = await nv.SetValueAsync(new OcaBitstring(value)).ConfigureAwait(false);
+            var response = await settingProp.SetValueAsync(new OcaBitstring(value)).ConfigureAwait(false);
             LogResponse(response, $"[Bitstring:{Bitstring}]");
             return (response, Bitstring);
         }
@@ -120,7 +120,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             var p = new Ocp1OutboundParameters(1);
             p.ParameterList.Add(new OcaUInt16(bitNr));
 
-            var response = await nv.ExecuteCommand<OcaBoolean>(getBitMethodId, p).ConfigureAwait(false);
+            var response = await settingProp.ExecuteCommand<OcaBoolean>(getBitMethodId, p).ConfigureAwait(false);
             LogResponse(response.Item1, $"[Bit{bitNr}:{response.Item2.Value}]");
             return (response.Item1, response.Item2.Value);
         }
@@ -133,7 +133,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             p.ParameterList.Add(new OcaUInt16(bitNr));
             p.ParameterList.Add(new OcaBoolean(value));
 
-            var response = await nv.ExecuteCommand(setBitMethodId, p).ConfigureAwait(false);
+            var response = await settingProp.ExecuteCommand(setBitMethodId, p).ConfigureAwait(false);
             LogResponse(response);
             // Echoes the requested value and not one read back, so it holds even when the status
             // reports failure.
@@ -183,12 +183,12 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         #endregion Constructors
 
         #region Properties
-        public bool Setting { get { return nv.CurrentValue.Value; } }
+        public bool Setting { get { return settingProp.CurrentValue.Value; } }
 
         public async Task<(OcaStatus, bool)> GetSetting()
         {
-            var response = await nv.GetValueAsync().ConfigureAwait(false);
-            LogResponse(response, $"{nv}");
+            var response = await settingProp.GetValueAsync().ConfigureAwait(false);
+            LogResponse(response, $"{settingProp}");
             return (response, Setting);
         }
 
@@ -197,8 +197,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// </summary>
         public async Task<(OcaStatus, bool)> SetSetting(bool value)
         {
-            var response = await nv.SetValueAsync(new OcaBoolean(value)).ConfigureAwait(false);
-            LogResponse(response, $"{nv}");
+            var response = await settingProp.SetValueAsync(new OcaBoolean(value)).ConfigureAwait(false);
+            LogResponse(response, $"{settingProp}");
             return (response, Setting);
         }
         #endregion Properties

@@ -298,13 +298,13 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             if (positionNames is null) throw new ArgumentNullException(nameof(positionNames));
 
 
-            var nv = new OcaList<OcaString>();
+            var nameList = new OcaList<OcaString>();
             foreach(var item in positionNames)
             {
-                nv.Items.Add(new OcaString(item));
+                nameList.Items.Add(new OcaString(item));
             }
             var p = new Ocp1OutboundParameters(1);
-            p.ParameterList.Add(nv);
+            p.ParameterList.Add(nameList);
 
             // The local positionNames cache is not touched here, so the returned list holds the
             // last values read, not the names just sent; call GetPositionNames to refresh it.
@@ -408,13 +408,13 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             if (positionEnable is null) throw new ArgumentNullException(nameof(positionEnable));
 
 
-            var nv = new OcaList<OcaBoolean>();
+            var enabledList = new OcaList<OcaBoolean>();
             foreach (var item in positionEnable)
             {
-                nv.Items.Add(new OcaBoolean(item));
+                enabledList.Items.Add(new OcaBoolean(item));
             }
             var p = new Ocp1OutboundParameters(1);
-            p.ParameterList.Add(nv);
+            p.ParameterList.Add(enabledList);
 
             // The cached positionEnable list is not updated by a set, so the returned list
             // reflects the last read.
