@@ -810,20 +810,20 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			// The base is called first so that inherited properties are requested before this
 			// class's own. Derived classes keep the same pattern.
 			base.GetInitialValue();
-			{ var gt = GetTriggered(); gt.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gdg = GetDynamicGain(); gdg.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gf = GetFunction(); gf.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gr = GetRatio(); gr.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gt = GetThreshold(); gt.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gtpu = GetThresholdPresentationUnits(); gtpu.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gdl = GetDetectorLaw(); gdl.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gat = GetAttackTime(); gat.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var grt = GetReleaseTime(); grt.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var ght = GetHoldTime(); ght.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gdgc = GetDynamicGainCeiling(); gdgc.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gdgf = GetDynamicGainFloor(); gdgf.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gkp = GetKneeParameter(); gkp.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
-			{ var gs = GetSlope(); gs.SafeFireAndForget<Exception>((ex) => LogException(ex.ToString())); }
+			GetTriggered().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetDynamicGain().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetFunction().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetRatio().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetThreshold().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetThresholdPresentationUnits().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetDetectorLaw().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetAttackTime().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetReleaseTime().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetHoldTime().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetDynamicGainCeiling().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetDynamicGainFloor().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetKneeParameter().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
+			GetSlope().SafeFireAndForget<Exception>((ex) => LogException(ex.ToString()));
 		}
         #endregion
         
