@@ -81,7 +81,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public OcaBitstringSensor(IOcpGateway gateway, System.EventHandler handler = null) : this(gateway, 0, handler) { }
 
         // OcBitstringSensor methods
-        private readonly OcaMethodID getNtBitsMthdId = new OcaMethodID(DefLevel, 1);
+        private readonly OcaMethodID getNrBitsMthdId = new OcaMethodID(DefLevel, 1);
         /// <summary>
         /// Method IDs on level 5; the getter for the bitstring itself is set up by Init below.
         /// </summary>
@@ -115,7 +115,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 
         public async Task<(OcaStatus, ushort)> GetNrBits()
         {
-            var response = await readingProp.ExecuteCommand<OcaUInt16>(getNtBitsMthdId).ConfigureAwait(false);
+            var response = await readingProp.ExecuteCommand<OcaUInt16>(getNrBitsMthdId).ConfigureAwait(false);
             LogResponse(response.Item1, $"[NrBits:{response.Item2.Value}]", nameof(GetNrBits));
             return (response.Item1, response.Item2.Value);
         }

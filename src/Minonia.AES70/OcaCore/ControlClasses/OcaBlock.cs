@@ -528,12 +528,12 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			// ID. To change either, call the four-argument overload.
 			var name = new OcaString(searchName);
 			var cmpType = OcaStringComparisonType.Contains;
-			var sclass = new OcaClassID();
+			var searchClassID = new OcaClassID();
 			// The flag value is fixed. It selects which fields each search result carries, so use
 			// the full overload to ask for other fields.
 			var flags = new OcaObjectSearchResultFlags(27);
 
-			return FindObjectsByRole(name, cmpType, sclass, flags); 
+			return FindObjectsByRole(name, cmpType, searchClassID, flags); 
 		}		
 
 		/// <summary>

@@ -363,11 +363,11 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             if (mask.GetValue() < 1) throw new ArgumentOutOfRangeException(nameof(mask), "Mask must flag at least one parameter to be set.");
             // The count starts at 1 for the mask itself and goes up by one for each flagged
             // property, so it always equals the number of items added to ParameterList.
-            Ocp1OutboundParameters spc = new Ocp1OutboundParameters(1);
+            Ocp1OutboundParameters parms = new Ocp1OutboundParameters(1);
             // The mask goes first, followed by the flagged values in bit order: frequency (0),
             // passband (1), shape (2), order (3), parameter (4). Adding them in any other order
             // would misalign the values with the mask bits.
-            spc.ParameterList.Add(mask);
+            parms.ParameterList.Add(mask);
             if (mask.Pars.Get(0))
             {
                 // The frequency argument is only required when bit 0 is set; an unflagged null is
@@ -378,20 +378,20 @@ namespace Minonia.AES70.OcaCore.ControlClasses
                 // through unchanged. With a range of 20..20000, 25000 becomes 20000 and 10 becomes
                 // 20. The clamp writes into the caller's frequency object.
                 if (MaxFrequency > MinFrequency) frequency.Value = Math.Min(MaxFrequency, Math.Max(frequency.Value, MinFrequency));
-                spc.ParameterCount++;
-                spc.ParameterList.Add(frequency);
+                parms.ParameterCount++;
+                parms.ParameterList.Add(frequency);
             }
             if (mask.Pars.Get(1))
             {
                 // Passband and shape are enum values, so they need no null check or clamp. Each is
                 // sent as a one-byte enum item.
-                spc.ParameterCount++;
-                spc.ParameterList.Add(new OcaEnumItem((byte)passband));
+                parms.ParameterCount++;
+                parms.ParameterList.Add(new OcaEnumItem((byte)passband));
             }
             if (mask.Pars.Get(2))
             {
-                spc.ParameterCount++;
-                spc.ParameterList.Add(new OcaEnumItem((byte)shape));
+                parms.ParameterCount++;
+                parms.ParameterList.Add(new OcaEnumItem((byte)shape));
             }
             if (mask.Pars.Get(3))
             {
@@ -399,8 +399,8 @@ namespace Minonia.AES70.OcaCore.ControlClasses
                 // Order is clamped the same way and only when MaxOrder > MinOrder. With a range of
                 // 1..8, an order of 12 is sent as 8. The caller's OcaUInt16 is modified in place.
                 if (MaxOrder > MinOrder) order.Value = Math.Min(MaxOrder, Math.Max(order.Value, MinOrder));
-                spc.ParameterCount++;
-                spc.ParameterList.Add(order);
+                parms.ParameterCount++;
+                parms.ParameterList.Add(order);
             }
             if (mask.Pars.Get(4))
             {
@@ -408,13 +408,13 @@ namespace Minonia.AES70.OcaCore.ControlClasses
                 // Parameter is clamped in the same way, and the clamped value also ends up in the
                 // caller's object.
                 if (MaxParameter > MinParameter) parameter.Value = Math.Min(MaxParameter, Math.Max(parameter.Value, MinParameter));
-                spc.ParameterCount++;
-                spc.ParameterList.Add(parameter);
+                parms.ParameterCount++;
+                parms.ParameterList.Add(parameter);
             }
             // The frequency property object is used only to carry the command for method 4.11. The
             // call does not update any of the cached values, so Frequency, Order and the other
             // properties keep their old values until they are read again.
-            OcaStatus response = await frequencyProp.ExecuteCommand(setMultipleMethodID, spc).ConfigureAwait(false);
+            OcaStatus response = await frequencyProp.ExecuteCommand(setMultipleMethodID, parms).ConfigureAwait(false);
             // No property text is logged because several values may have been set at once.
             LogResponse(response, "");
             return response;

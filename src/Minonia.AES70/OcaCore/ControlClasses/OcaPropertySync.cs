@@ -56,15 +56,15 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// </summary>
         protected virtual void OnValueChanged()
         {
-            EventHandler mvc = null;
+            EventHandler handler = null;
             lock (eventLock)
             {
-                mvc = ValueChanged;
+                handler = ValueChanged;
             }
 
             // Raised with Parent as the sender rather than this object, so handlers see the owning
             // device object.
-            mvc?.Marshall(Parent, EventArgs.Empty);
+            handler?.Marshall(Parent, EventArgs.Empty);
         }
 
         private readonly object eventLock = new object();

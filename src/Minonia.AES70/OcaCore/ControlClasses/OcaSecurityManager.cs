@@ -35,7 +35,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Method IDs 1 to 5 on level 3 of the security manager object.
         /// </summary>
-        private OcaMethodID disableontrolSecurityMethodId = new OcaMethodID(DefLevel, 2);
+        private OcaMethodID disableControlSecurityMethodId = new OcaMethodID(DefLevel, 2);
         private OcaMethodID changePreSharedKeyMethodId = new OcaMethodID(DefLevel, 3);
         private OcaMethodID addPreSharedKeyMethodId = new OcaMethodID(DefLevel, 4);
         private OcaMethodID deletePreSharedKeyMethodId = new OcaMethodID(DefLevel, 5);
@@ -76,7 +76,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// </summary>
         public async Task<OcaStatus> DisableControlSecurity()
         {
-            var response = await secureControlDataProp.ExecuteCommand(disableontrolSecurityMethodId).ConfigureAwait(false);
+            var response = await secureControlDataProp.ExecuteCommand(disableControlSecurityMethodId).ConfigureAwait(false);
             LogResponse(response);
             if (response == OcaStatus.OK) secureControlDataProp.AssignValue(new OcaBoolean(false));
             return response;

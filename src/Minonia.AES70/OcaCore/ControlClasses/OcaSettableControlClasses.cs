@@ -49,7 +49,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         public static readonly OcaClassIdentification ClassIdentification =
             new OcaClassIdentification("1.1.1.1.13", 2);
 
-        private readonly OcaMethodID getNtBitsMethodId = new OcaMethodID(DefLevel,1);
+        private readonly OcaMethodID getNrBitsMethodId = new OcaMethodID(DefLevel,1);
         private readonly OcaMethodID getBitMethodId = new OcaMethodID(DefLevel, 2);
         private readonly OcaMethodID setBitMethodId = new OcaMethodID(DefLevel, 3);
         #endregion //Declarations
@@ -87,7 +87,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         {
             // The bit count is read from the command reply, but the log prints NrBits from the
             // cached value, which this call does not update.
-            var response = await settingProp.ExecuteCommand<OcaUInt16>(getNtBitsMethodId).ConfigureAwait(false);
+            var response = await settingProp.ExecuteCommand<OcaUInt16>(getNrBitsMethodId).ConfigureAwait(false);
             LogResponse(response.Item1, $"[NrBits:{NrBits}]");
             // Returns the count from the reply, not the cached NrBits.
             return (response.Item1, response.Item2.Value);

@@ -114,17 +114,17 @@ namespace Minonia.AES70.OcaCore.ControlClasses
             // taken under the lock is what actually gets raised.
             if (MaxLenChanged != null)
             {
-                EventHandler ceh = null;
+                EventHandler handler = null;
                 lock (OcaRoot.eventLock)
                 {
                     // The delegate is copied under the shared event lock, so a subscriber removed
                     // on another thread cannot leave a null delegate to be invoked.
-                    ceh = MaxLenChanged;
+                    handler = MaxLenChanged;
                 }
 
                 // The copy is raised outside the lock, so a handler that subscribes or
                 // unsubscribes cannot deadlock on the lock.
-                ceh?.Marshall(this, EventArgs.Empty);
+                handler?.Marshall(this, EventArgs.Empty);
             }
         }
 
