@@ -282,7 +282,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 		/// type.
 		/// </summary>
 		public string StateDescription
-			=> ((OcaApplicationNetworkState) (int) stateProp.CurrentValue.Value).GetDescription();
+			=> ((OcaApplicationNetworkState)stateProp.CurrentValue.Value).GetDescription();
 
 		public event EventHandler StateChanged
 		{

@@ -54,7 +54,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			(OcaNetworkControlProtocol)protocolProp.CurrentValue.Value;
 
 		public string ProtocolDescription
-			=> ((OcaNetworkControlProtocol) (int) protocolProp.CurrentValue.Value).GetDescription();
+			=> ((OcaNetworkControlProtocol)protocolProp.CurrentValue.Value).GetDescription();
 
 		public event EventHandler ProtocolChanged
 		{

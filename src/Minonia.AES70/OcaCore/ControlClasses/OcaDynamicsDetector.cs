@@ -71,7 +71,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// The level detection law description
         /// </summary>
-        public string LawDescription => ((OcaLevelDetectionLaw)(int)lawProp.CurrentValue.Value).GetDescription();
+        public string LawDescription => ((OcaLevelDetectionLaw)lawProp.CurrentValue.Value).GetDescription();
 
         /// <summary>
         /// Caches the law as a raw enum item. Law and LawDescription cast it back on every read.

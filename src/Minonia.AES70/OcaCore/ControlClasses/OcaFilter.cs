@@ -127,7 +127,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Obtains the value of the low-pass, high-pass, band-pass or all-pass filter type.
         /// </summary>
-        public string PassbandDescription => ((OcaFilterPassband)(int)passbandProp.CurrentValue.Value).GetDescription();
+        public string PassbandDescription => ((OcaFilterPassband)passbandProp.CurrentValue.Value).GetDescription();
         /// <summary>
         /// Event notifying about a change in the Passband property.
         /// </summary>
@@ -182,7 +182,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Obtains the value of the Chebyshev, elliptic, maximally flat/Butterworth, linear phase or Bessel filter shape.
         /// </summary>
-        public string ShapeDescription => ((OcaClassicalFilterShape)(int)shapeProp.CurrentValue.Value).GetDescription();
+        public string ShapeDescription => ((OcaClassicalFilterShape)shapeProp.CurrentValue.Value).GetDescription();
         /// <summary>
         /// Event notifying about a change in the Shape property.
         /// </summary>

@@ -26,7 +26,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Gets a description of the current state to our internal variable ("State").
         /// </summary>
-        public string StateDescription => ((OcaMuteState) (int) settingProp.CurrentValue.Value).GetDescription();
+        public string StateDescription => ((OcaMuteState)settingProp.CurrentValue.Value).GetDescription();
         /// <summary>
         /// Constructs the OcaMute object with default values.
         /// </summary>

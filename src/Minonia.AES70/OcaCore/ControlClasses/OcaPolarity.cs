@@ -21,7 +21,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
         /// <summary>
         /// Get a description of the current state (Inverted or not Inverted) of this actuator.
         /// </summary>
-        public string StateDescription => ((OcaPolarityState) (int) settingProp.CurrentValue.Value).GetDescription();
+        public string StateDescription => ((OcaPolarityState)settingProp.CurrentValue.Value).GetDescription();
 
         /// <summary>
         /// Constructs a new OcaPolarity object with default values

@@ -49,7 +49,7 @@ namespace Minonia.AES70.OcaCore.ControlClasses
 			get
 			{
 				return EnumExtensions.GetDescription(
-					(OcaSensorReadingState)(int)readingStateProp.CurrentValue.Value);
+					(OcaSensorReadingState)readingStateProp.CurrentValue.Value);
 			}
 		}
 
