@@ -404,7 +404,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             OcaClassID objSrc = obj as OcaClassID;
 
             // Check for null
-            if (objSrc == (OcaClassID)null)
+            if (objSrc == null)
                 return false;
 
             // Comparing counts first keeps the indexing below inside both arrays, and two IDs with
@@ -620,7 +620,7 @@ namespace Minonia.AES70.OcaCore.ControlDatatypes
             OcaClassIdentification objSrc = obj as OcaClassIdentification;
 
             // Check for null
-            if (objSrc == (OcaClassIdentification)null)
+            if (objSrc == null)
                 return false;
 
             if (objSrc.ClassVersion.Value != this.ClassVersion.Value)   return false;
